@@ -1,0 +1,110 @@
+using System;
+using ThrottleLibrary.model.effects;
+using ThrottleLibrary.model.macros.transitions;
+
+namespace ThrottleLibrary.model.physics.movements
+{
+    /// <summary>
+    /// Base for animations that move a RootObject towards a target position and transparency,
+    /// raising events when a movement starts, ticks and stops.
+    /// </summary>
+    public abstract class Movement
+    {
+        public delegate void MovementTickEvent(Movement Sender);
+        public event MovementTickEvent BeforeMovementTick;
+        public event MovementTickEvent AfterMovementTick;
+        public event MovementTickEvent Started;
+        public event MovementTickEvent Stoped;
+
+        private long initTicks = 0;
+        public long InitTicks
+        {
+            get { return initTicks; }
+            private set { initTicks = value; }
+        }
+        private int initX = 0;
+        public int InitX
+        {
+            get { return initX; }
+            private set { initX = value; }
+        }
+        private int initY = 0;
+        public int InitY
+        {
+    	    get { return initY; }
+    	    private set { initY = value; }
+    	}
+        private int targetX = 0;
+        public int TargetX
+        {
+            get { return targetX; }
+            set { targetX = value; }
+        }
+        private int targetY = 0;
+        public int TargetY
+        {
+            get { return targetY; }
+            set { targetY = value; }
+        }
+        private int targetTransparency = 0;
+        public int TargetTransparency
+        {
+            get { return targetTransparency; }
+            set { targetTransparency = value; }
+        }
+
+        /// <summary>
+        /// Duration of the movement, 210 by default; subclasses decide how it relates to the tick
+        /// count taken in Start.
+        /// </summary>
+        private int time = 210;
+        public int Time
+        {
+            get { return time; }
+            set { time = value; }
+        }
+
+        protected RootObject MovingObject;
+
+        public Movement(RootObject MovingObject)
+        {
+            this.MovingObject = MovingObject;
+        }
+
+        /// <summary>
+        /// Snapshots the object's current position and the tick count so progress can be measured
+        /// from this point; calling Start again restarts from wherever the object is now.
+        /// </summary>
+        public virtual void Start()
+        {
+            this.InitX = MovingObject.X;
+            this.InitY = MovingObject.Y;
+            // Environment.TickCount wraps after about 49.7 days, so elapsed time should be
+            // computed as a difference, not compared absolutely.
+            this.InitTicks = Environment.TickCount;
+            if (Started != null) Started(this);
+        }
+
+        /// <summary>
+        /// Only raises Stoped; it does not reset targets or the start snapshot.
+        /// </summary>
+        public virtual void Stop()
+        {
+            if (Stoped != null) Stoped(this);
+        }
+
+        /// <summary>
+        /// Subclasses call this before and after each step so listeners see the object on both
+        /// sides of the change.
+        /// </summary>
+        protected void Action_Before_Tick()
+        {
+            if (BeforeMovementTick != null) BeforeMovementTick(this);
+        }
+
+        protected void Action_After_Tick()
+        {
+            if (AfterMovementTick != null) AfterMovementTick(this);
+        }
+    }
+}
