@@ -1,0 +1,109 @@
+/* Stand-in for the Windows CE system library coredll.dll, built by the build into libcoredll.so
+ * beside each assembly that imports it (Mono looks up "coredll.dll" and "coredll" as
+ * libcoredll.so there). Text measuring works for real: a device context is a 1x1 libgdiplus
+ * graphics, a font handle is the GpFont* that Font.ToHfont() returns under Mono, and DrawText
+ * with DT_CALCRECT measures with GdipMeasureString. */
+#include <stdlib.h>
+#include <string.h>
+#include <math.h>
+
+typedef struct { float X, Y, Width, Height; } RectF;
+typedef struct { int left, top, right, bottom; } RECT;
+
+extern int GdipCreateBitmapFromScan0(int w, int h, int stride, int format, void *scan0, void **bitmap);
+extern int GdipGetImageGraphicsContext(void *image, void **graphics);
+extern int GdipDeleteGraphics(void *graphics);
+extern int GdipDisposeImage(void *image);
+extern int GdipStringFormatGetGenericDefault(void **format);
+extern int GdipMeasureString(void *graphics, const unsigned short *text, int length, void *font,
+    const RectF *layout, void *format, RectF *box, int *codepoints, int *lines);
+
+#define PixelFormat32bppARGB 0x26200A
+#define DT_CALCRECT 0x400
+
+typedef struct { void *graphics; void *bitmap; void *font; } DC;
+
+void *GetDC(void *hwnd)
+{
+    DC *dc = calloc(1, sizeof(DC));
+    GdipCreateBitmapFromScan0(1, 1, 0, PixelFormat32bppARGB, NULL, &dc->bitmap);
+    GdipGetImageGraphicsContext(dc->bitmap, &dc->graphics);
+    return dc;
+}
+
+int ReleaseDC(void *hwnd, DC *dc)
+{
+    if (dc == NULL)
+        return 0;
+    GdipDeleteGraphics(dc->graphics);
+    GdipDisposeImage(dc->bitmap);
+    free(dc);
+    return 1;
+}
+
+/* Only fonts are selected into a device context here; the previous one is returned. */
+void *SelectObject(DC *dc, void *obj)
+{
+    void *old = dc->font;
+    dc->font = obj;
+    return old;
+}
+
+/* The font handle belongs to the managed Font, which frees it itself. */
+int DeleteObject(void *obj)
+{
+    return 1;
+}
+
+/* Decodes UTF-8 into UTF-16; returns the number of code units written. */
+static int utf16(const unsigned char *s, unsigned short *out)
+{
+    int n = 0;
+    while (*s) {
+        unsigned int c = *s++;
+        if (c >= 0xF0) {
+            c = ((c & 0x07) << 18) | ((s[0] & 0x3F) << 12) | ((s[1] & 0x3F) << 6) | (s[2] & 0x3F);
+            s += 3;
+        } else if (c >= 0xE0) {
+            c = ((c & 0x0F) << 12) | ((s[0] & 0x3F) << 6) | (s[1] & 0x3F);
+            s += 2;
+        } else if (c >= 0xC0) {
+            c = ((c & 0x1F) << 6) | (s[0] & 0x3F);
+            s += 1;
+        }
+        if (c >= 0x10000) {
+            c -= 0x10000;
+            out[n++] = 0xD800 | (c >> 10);
+            out[n++] = 0xDC00 | (c & 0x3FF);
+        } else {
+            out[n++] = c;
+        }
+    }
+    return n;
+}
+
+/* Text arrives as UTF-8, so nCount (UTF-16 units) is not used. Only measuring is done: the
+ * rectangle keeps its left and top and takes the size of the text wrapped to its width. */
+int DrawText(DC *dc, const char *text, int nCount, RECT *rect, int format)
+{
+    unsigned short *w;
+    void *fmt;
+    RectF layout, box;
+    int n, codepoints, lines;
+
+    if (!(format & DT_CALCRECT) || dc == NULL || dc->font == NULL)
+        return 0;
+    w = malloc((strlen(text) + 1) * sizeof(unsigned short));
+    n = utf16((const unsigned char *)text, w);
+    layout.X = 0;
+    layout.Y = 0;
+    layout.Width = (float)(rect->right - rect->left);
+    layout.Height = 0;
+    memset(&box, 0, sizeof(box));
+    GdipStringFormatGetGenericDefault(&fmt);
+    GdipMeasureString(dc->graphics, w, n, dc->font, &layout, fmt, &box, &codepoints, &lines);
+    free(w);
+    rect->right = rect->left + (int)ceilf(box.Width);
+    rect->bottom = rect->top + (int)ceilf(box.Height);
+    return rect->bottom - rect->top;
+}
