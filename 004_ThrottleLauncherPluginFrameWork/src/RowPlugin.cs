@@ -17,7 +17,6 @@ namespace ThrottleLauncher.PluginFrameWork
 
         public event VisibilityChangeEvent ShowEvent;
         public event VisibilityChangeEvent HideEvent;
-        public event ThrottleMessage MessageReceived;
 
         private PluginParent parent;
 
@@ -27,8 +26,6 @@ namespace ThrottleLauncher.PluginFrameWork
 
         public virtual void SendMessage(Dictionary<string, string> arguments)
         {
-            if (MessageReceived != null)
-                MessageReceived(arguments);
         }
 
         public void SetParent(PluginParent parent)
