@@ -618,9 +618,8 @@ namespace ThrottleConfig {
         }
 
 		void linfo_Click(object sender, EventArgs e) {
-			// The download tool is expected next to this assembly. The directory comes from
-			// CodeBase.
-			string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+			// The download tool is expected next to this assembly.
+			string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 			System.Diagnostics.Process.Start(path + "\\ThsDownload.exe", "");
 		}
 

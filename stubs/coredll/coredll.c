@@ -2,10 +2,13 @@
  * beside each assembly that imports it (Mono looks up "coredll.dll" and "coredll" as
  * libcoredll.so there). Text measuring works for real: a device context is a 1x1 libgdiplus
  * graphics, a font handle is the GpFont* that Font.ToHfont() returns under Mono, and DrawText
- * with DT_CALCRECT measures with GdipMeasureString. */
+ * with DT_CALCRECT measures with GdipMeasureString. The device's folders lie under the folder
+ * named by TL_DEVICE_ROOT. This machine has no other windows: messages reach nobody. */
 #include <stdlib.h>
+#include <stdio.h>
 #include <string.h>
 #include <math.h>
+#include <dlfcn.h>
 
 typedef struct { float X, Y, Width, Height; } RectF;
 typedef struct { int left, top, right, bottom; } RECT;
@@ -106,4 +109,89 @@ int DrawText(DC *dc, const char *text, int nCount, RECT *rect, int format)
     rect->right = rect->left + (int)ceilf(box.Width);
     rect->bottom = rect->top + (int)ceilf(box.Height);
     return rect->bottom - rect->top;
+}
+
+/* Window messages: the phone's other windows (the Today screen, the shell) are not here. */
+int SendMessage(void *hwnd, unsigned int msg, int wparam, int lparam)
+{
+    return 0;
+}
+
+void *GetDesktopWindow(void)
+{
+    return (void *)0x10;
+}
+
+int SetForegroundWindow(void *hwnd)
+{
+    return hwnd != NULL;
+}
+
+/* The device's special folders, by CSIDL, under TL_DEVICE_ROOT. */
+int SHGetSpecialFolderPath(void *hwnd, char *path, int csidl, int create)
+{
+    const char *folder;
+    const char *root = getenv("TL_DEVICE_ROOT");
+
+    switch (csidl) {
+    case 2: folder = "/Windows/Start Menu/Programs"; break;
+    case 5: folder = "/My Documents"; break;
+    case 11: folder = "/Windows/Start Menu"; break;
+    case 36: folder = "/Windows"; break;
+    case 38: folder = "/Program Files"; break;
+    default: return 0;
+    }
+    snprintf(path, 255, "%s%s", root ? root : "", folder);
+    return 1;
+}
+
+/* The id of this machine (its machine-id) mixed with the caller's application data, as the
+ * device mixes its own id. */
+int GetDeviceUniqueID(const unsigned char *appData, unsigned int cbAppData, unsigned int version,
+    unsigned char *output, unsigned int *cbOutput)
+{
+    char id[64] = "";
+    unsigned int h = 2166136261u, i, n = *cbOutput < 20 ? *cbOutput : 20;
+    FILE *f = fopen("/etc/machine-id", "r");
+
+    if (f != NULL) {
+        if (fgets(id, sizeof(id), f) == NULL)
+            id[0] = 0;
+        fclose(f);
+    }
+    for (i = 0; id[i] && id[i] != '\n'; i++)
+        h = (h ^ (unsigned char)id[i]) * 16777619u;
+    for (i = 0; i < cbAppData; i++)
+        h = (h ^ appData[i]) * 16777619u;
+    for (i = 0; i < n; i++) {
+        h = (h ^ i) * 16777619u;
+        output[i] = (unsigned char)(h >> 24);
+    }
+    *cbOutput = n;
+    return 0;
+}
+
+/* A library "name.dll" is looked up as the name itself, name.so and libname.so. */
+void *LoadLibrary(const char *name)
+{
+    char buf[512];
+    void *lib = dlopen(name, RTLD_NOW);
+    size_t n = strlen(name);
+
+    if (n > 4 && strcmp(name + n - 4, ".dll") == 0)
+        n -= 4;
+    if (lib == NULL) {
+        snprintf(buf, sizeof(buf), "%.*s.so", (int)n, name);
+        lib = dlopen(buf, RTLD_NOW);
+    }
+    if (lib == NULL) {
+        snprintf(buf, sizeof(buf), "lib%.*s.so", (int)n, name);
+        lib = dlopen(buf, RTLD_NOW);
+    }
+    return lib;
+}
+
+int FreeLibrary(void *lib)
+{
+    return dlclose(lib) == 0;
 }

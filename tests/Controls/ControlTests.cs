@@ -16,9 +16,9 @@ namespace Tests.Controls
                 check.Text = "Option";
                 check.Value = "False";
                 d.MainPanel.Add(check);
-                d.Tap(d.Center(check, check.Controls[1]));
+                Ui.Tap(d, check.Controls[1]);
                 Assert.Equal("True", check.Value);
-                d.Tap(d.Center(check, check.Controls[1]));
+                Ui.Tap(d, check.Controls[1]);
                 Assert.Equal("False", check.Value);
             }
         }
@@ -32,7 +32,7 @@ namespace Tests.Controls
                 check.Value = "False";
                 d.MainPanel.Add(check);
                 // Points on the edge are outside: a tap on the bottom edge row misses.
-                d.Tap(new Point(d.Center(check, check.Controls[1]).X, d.MainPanel.Y + check.Bottom));
+                Ui.Tap(d, new Point(Ui.Center(d, check.Controls[1]).X, d.MainPanel.Y + check.Bottom));
                 Assert.Equal("False", check.Value);
             }
         }
@@ -45,19 +45,19 @@ namespace Tests.Controls
                 TLNumber number = new TLNumber();
                 d.MainPanel.Add(number);
                 number.Value = "0";
-                Point start = d.Center(number);
+                Point start = Ui.Center(d, number);
                 start.X = number.X + RS.Slider.Width / 2;
-                d.Down(start);
-                d.MoveTo(new Point(start.X + number.Width, start.Y));
-                d.Up(new Point(start.X + number.Width, start.Y));
+                Ui.Down(d, start);
+                Ui.MoveTo(d, new Point(start.X + number.Width, start.Y));
+                Ui.Up(d, new Point(start.X + number.Width, start.Y));
                 // Past the end of the track the value stops at Max.
                 Assert.Equal("100", number.Value);
                 Assert.Equal(0, d.MainPanel.Y);
 
-                d.Down(new Point(number.Right - 2, start.Y));
+                Ui.Down(d, new Point(number.Right - 2, start.Y));
                 int mid = number.X + RS.Slider.Width / 4 + (number.Width - RS.Slider.Width * 3 / 2) / 2 + RS.Slider.Width / 2;
-                d.MoveTo(new Point(mid, start.Y));
-                d.Up(new Point(mid, start.Y));
+                Ui.MoveTo(d, new Point(mid, start.Y));
+                Ui.Up(d, new Point(mid, start.Y));
                 Assert.Equal(50, number.FValue, 0);
             }
         }
@@ -72,14 +72,14 @@ namespace Tests.Controls
                 number.Max = 20;
                 d.MainPanel.Add(number);
                 number.Value = "15";
-                TestDialog.Answer("12", 0);
-                d.Tap(d.Center(number));
+                Ui.Answer("12", 0);
+                Ui.Tap(d, number);
                 Assert.Equal("12", number.Value);
-                TestDialog.Answer("500", 0);
-                d.Tap(d.Center(number));
+                Ui.Answer("500", 0);
+                Ui.Tap(d, number);
                 Assert.Equal("20", number.Value);
-                TestDialog.Answer("abc", 0);
-                d.Tap(d.Center(number));
+                Ui.Answer("abc", 0);
+                Ui.Tap(d, number);
                 Assert.Equal("20", number.Value);
             }
         }
@@ -92,11 +92,11 @@ namespace Tests.Controls
                 TLTextBox text = new TLTextBox();
                 text.Value = "old";
                 d.MainPanel.Add(text);
-                TestDialog.Answer("new", 0);
-                d.Tap(d.Center(text));
+                Ui.Answer("new", 0);
+                Ui.Tap(d, text);
                 Assert.Equal("new", text.Value);
-                TestDialog.Answer("other", 1);
-                d.Tap(d.Center(text));
+                Ui.Answer("other", 1);
+                Ui.Tap(d, text);
                 Assert.Equal("new", text.Value);
             }
         }
@@ -117,11 +117,11 @@ namespace Tests.Controls
                 d.MainPanel.Add(combo);
                 combo.Value = "Item 0";
                 int closed = combo.Height;
-                d.Tap(new Point(d.Center(combo).X, d.MainPanel.Y + combo.Y + closed / 2));
+                Ui.Tap(d, new Point(Ui.Center(d, combo).X, d.MainPanel.Y + combo.Y + closed / 2));
                 Assert.True(items[2].Visible);
                 Assert.True(combo.Height > closed);
 
-                d.Tap(d.Center(combo, items[2]));
+                Ui.Tap(d, items[2]);
                 Assert.Equal("Item 2", combo.Value);
                 Assert.False(items[2].Visible);
                 Assert.Equal(closed, combo.Height);
@@ -143,14 +143,14 @@ namespace Tests.Controls
                 Assert.False(check.Visible);
 
                 Point header = new Point(d.MainPanel.X + panel.Right - RS.DropDown.Width / 2, d.MainPanel.Y + panel.Y + closed / 2);
-                d.Tap(header);
+                Ui.Tap(d, header);
                 Assert.True(check.Visible);
                 Assert.True(panel.Height > closed);
                 // The controls inside take taps once shown.
-                d.Tap(d.Center(panel, check, check.Controls[1]));
+                Ui.Tap(d, check.Controls[1]);
                 Assert.Equal("True", check.Value);
 
-                d.Tap(header);
+                Ui.Tap(d, header);
                 Assert.False(check.Visible);
                 Assert.Equal(closed, panel.Height);
             }
@@ -181,12 +181,12 @@ namespace Tests.Controls
                 int opened = 0;
                 path.OpenPathDialog += delegate { opened++; path.Value = "\\Storage Card"; };
                 TLControl button = path.Controls[1];
-                d.Tap(d.Center(path, button));
+                Ui.Tap(d, button);
                 Assert.Equal(1, opened);
                 Assert.Equal("\\Storage Card", path.Controls[0].Value);
 
-                TestDialog.Answer("\\Windows", 0);
-                d.Tap(d.Center(path, path.Controls[0]));
+                Ui.Answer("\\Windows", 0);
+                Ui.Tap(d, path.Controls[0]);
                 Assert.Equal(1, opened);
                 Assert.Equal("\\Windows", path.Value);
             }

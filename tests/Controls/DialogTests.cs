@@ -56,21 +56,21 @@ namespace Tests.Controls
                 }
                 Assert.True(d.MainPanel.Height > d.ClientSize.Height);
                 int x = d.ClientSize.Width / 3;
-                d.Down(new Point(x, 200));
-                d.MoveTo(new Point(x, 140));
+                Ui.Down(d, new Point(x, 200));
+                Ui.MoveTo(d, new Point(x, 140));
                 // The panel follows one and a half times the finger.
                 Assert.Equal(-90, d.MainPanel.Y);
-                d.MoveTo(new Point(x, 400));
+                Ui.MoveTo(d, new Point(x, 400));
                 Assert.Equal(0, d.MainPanel.Y);
-                d.MoveTo(new Point(x, -5000));
+                Ui.MoveTo(d, new Point(x, -5000));
                 Assert.Equal(d.ClientSize.Height - d.MainPanel.Height, d.MainPanel.Y);
-                d.Up(new Point(x, -5000));
+                Ui.Up(d, new Point(x, -5000));
 
-                d.Down(new Point(x, 100));
-                d.MoveTo(new Point(x, 200));
-                d.MoveTo(new Point(x, 260));
+                Ui.Down(d, new Point(x, 100));
+                Ui.MoveTo(d, new Point(x, 200));
+                Ui.MoveTo(d, new Point(x, 260));
                 int released = d.MainPanel.Y;
-                d.Up(new Point(x, 260));
+                Ui.Up(d, new Point(x, 260));
                 System.Threading.Thread.Sleep(100);
                 for (int i = 0; i < 10; i++)
                 {

@@ -1,47 +1,96 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using ThrottleControls;
 using ThrottleControls.Controls;
 
-namespace Tests.Controls
+namespace Tests
 {
     /// <summary>
-    /// A shown TLDialog whose pointer input is fed through its own mouse handlers, as the window
-    /// system does.
+    /// Drives a shown TLDialog through its own mouse handlers, as the window system does.
     /// </summary>
-    public class TestDialog : TLDialog
+    public static class Ui
     {
-        public TestDialog()
+        public static T Show<T>(T form) where T : Form
         {
-            Show();
+            form.Show();
             Application.DoEvents();
+            return form;
         }
 
-        public void Down(Point p) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0)); }
-        public void MoveTo(Point p) { OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, p.X, p.Y, 0)); }
-        public void Up(Point p) { OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0)); }
-        public void Tap(Point p) { Down(p); Up(p); }
+        static void Mouse(Form f, string handler, Point p, int clicks)
+        {
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(f, new object[] { new MouseEventArgs(MouseButtons.Left, clicks, p.X, p.Y, 0) });
+        }
+
+        public static void Down(Form f, Point p) { Mouse(f, "OnMouseDown", p, 1); }
+        public static void MoveTo(Form f, Point p) { Mouse(f, "OnMouseMove", p, 0); }
+        public static void Up(Form f, Point p) { Mouse(f, "OnMouseUp", p, 1); }
+        public static void Tap(Form f, Point p) { Down(f, p); Up(f, p); }
 
         /// <summary>
-        /// The centre of the last control of a chain that starts at a child of MainPanel, in
-        /// dialog coordinates.
+        /// Taps the middle of a control anywhere in the dialog.
         /// </summary>
-        public Point Center(params TLControl[] chain)
+        public static void Tap(TLDialog d, TLControl c) { Tap(d, Center(d, c)); }
+
+        /// <summary>
+        /// The centre of a control in dialog coordinates.
+        /// </summary>
+        public static Point Center(TLDialog d, TLControl target)
         {
-            Point p = MainPanel.Position;
+            List<TLControl> chain = new List<TLControl>();
+            if (!Path(d.MainPanel, target, chain))
+                throw new ArgumentException("not in the dialog");
+            Point p = Point.Empty;
             foreach (TLControl c in chain)
                 p.Offset(c.X, c.Y);
-            TLControl last = chain[chain.Length - 1];
-            p.Offset(last.Width / 2, last.Height / 2);
+            p.Offset(target.Width / 2, target.Height / 2);
             return p;
         }
 
+        static bool Path(TLControl from, TLControl target, List<TLControl> chain)
+        {
+            chain.Add(from);
+            if (from == target) return true;
+            if (from is TLContainer)
+                foreach (TLControl c in ((TLContainer)from).Controls)
+                    if (Path(c, target, chain)) return true;
+            chain.RemoveAt(chain.Count - 1);
+            return false;
+        }
+
         /// <summary>
-        /// Answers the next modal dialog that opens: sets its text when given one and chooses the
-        /// menu item at the given index (0 OK, 1 Cancel).
+        /// The first control of a type that fits, anywhere under a container.
         /// </summary>
-        public static void Answer(string text, int menuItem)
+        public static T Find<T>(TLContainer root, Predicate<T> fits) where T : TLControl
+        {
+            foreach (TLControl c in root.Controls)
+            {
+                if (c is T && fits((T)c)) return (T)c;
+                if (c is TLContainer)
+                {
+                    T found = Find<T>((TLContainer)c, fits);
+                    if (found != null) return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Opens a drop-down panel by tapping its header.
+        /// </summary>
+        public static void Open(TLDialog d, TLDropDownPanel panel)
+        {
+            Tap(d, Center(d, panel.Controls[0]));
+        }
+
+        /// <summary>
+        /// Runs an answer on the next modal form that opens, from the message loop it runs.
+        /// </summary>
+        public static void WhenModal(Action<Form> answer)
         {
             Timer timer = new Timer();
             timer.Interval = 50;
@@ -49,18 +98,49 @@ namespace Tests.Controls
             {
                 foreach (Form f in Application.OpenForms)
                 {
-                    if (f.Modal)
+                    if (f.Modal && f.Visible)
                     {
                         timer.Stop();
                         timer.Dispose();
-                        if (text != null)
-                            ((ThrottleControls.Dialog.TextInputDialog)f).Value = text;
-                        f.Menu.MenuItems[menuItem].PerformClick();
+                        answer(f);
                         return;
                     }
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// Answers the next text input dialog: sets its text when given one and chooses the menu
+        /// item at the given index (0 OK, 1 Cancel).
+        /// </summary>
+        public static void Answer(string text, int menuItem)
+        {
+            WhenModal(delegate(Form f)
+            {
+                if (text != null)
+                    ((ThrottleControls.Dialog.TextInputDialog)f).Value = text;
+                f.Menu.MenuItems[menuItem].PerformClick();
+            });
+        }
+
+        /// <summary>
+        /// Answers the next message box with the given result.
+        /// </summary>
+        public static void Answer(DialogResult result)
+        {
+            WhenModal(delegate(Form f) { f.DialogResult = result; });
+        }
+    }
+
+    /// <summary>
+    /// An empty, shown TLDialog.
+    /// </summary>
+    public class TestDialog : TLDialog
+    {
+        public TestDialog()
+        {
+            Ui.Show(this);
         }
     }
 }

@@ -187,9 +187,10 @@ namespace ThrottleConfig {
         #region Methods
 
         /// <summary>
-        /// The path always starts at the root. UpdateList turns an empty path back into "\".
+        /// The path always starts at the device's root, the folder that holds My Documents.
+        /// UpdateList turns an empty path back into "\".
         /// </summary>
-        private string currentPath = ROOT;
+        private string currentPath = Path.GetDirectoryName(ThrottleLibrary.Util.PlatformAPIs.GetFolderPath(ThrottleLibrary.Util.PlatformAPIs.CSIDL_PERSONAL));
         private bool updating = false;
         //
         // pour le standard open file dialog

@@ -137,11 +137,11 @@ namespace ThrottleControls.Controls
         public void Invalidate() { if (Invalidated != null) Invalidated(this, new EventArgs()); }
         protected virtual void NeedsResize() {
         }
-        string value = "value";
+        string value = "";
         
         /// <summary>
         /// Changed fires only when the new text differs from the current one. The initial text is
-        /// "value".
+        /// empty.
         /// </summary>
         public string Value { get { return value; } set { if (Value != value) { this.value = value; if (Changed != null) Changed(this, new EventArgs()); } } }
         private Point mouseDownPoint;

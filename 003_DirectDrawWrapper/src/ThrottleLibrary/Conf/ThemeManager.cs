@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.Reflection;
 using System.Diagnostics;
-using ThrottleControls.Pictures;
 
 namespace ThrottleLibrary.Conf
 {

@@ -322,7 +322,7 @@ namespace ThrottleLibrary.Conf{
                     "<var name=\"Title\" description=\"#L:Title#\" default=\"" + a.GetName() + "\" type=\"string\" />" +
                     "<var name=\"ShowText\" description=\"#L:Show text#\" default=\"true\" type=\"boolean\" /></variables></configuration>";
                     rootNode.InnerXml = widget;
-                    XmlElement ap = a.GetXML(xmldoc);
+                    XmlElement ap = a.GetXML(xmldoc, 0, 0);
                     // The "#@<widget>.<var>#" values refer to the variables declared above; they
                     // let the user's Title and ShowText settings fill these attributes.
                     ap.SetAttribute("name", "#@"+widgetName+".Title#");
@@ -401,9 +401,9 @@ namespace ThrottleLibrary.Conf{
         {
             get
             {
-                // CodeBase gives the executable's location; the result ends in a backslash, so the
-                // paths built from it contain a double backslash.
-                string widgetsPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+                // The result ends in a backslash, so the paths built from it contain a double
+                // backslash.
+                string widgetsPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 widgetsPath += "\\Widgets\\";
                 return widgetsPath;
             }

@@ -1,0 +1,14 @@
+// Stand-in for Microsoft.WindowsCE.Forms.Message of the Windows Mobile SDK: a window message.
+using System;
+
+namespace Microsoft.WindowsCE.Forms
+{
+    public struct Message
+    {
+        public IntPtr HWnd;
+        public int Msg;
+        public IntPtr WParam;
+        public IntPtr LParam;
+        public IntPtr Result;
+    }
+}
