@@ -88,26 +88,33 @@ namespace Tests
         }
 
         /// <summary>
-        /// Runs an answer on the next modal form that opens, from the message loop it runs.
+        /// Runs an answer on the next modal form of a type that opens, from the message loop it
+        /// runs; the newest one when several are open.
         /// </summary>
-        public static void WhenModal(Action<Form> answer)
+        public static void WhenModal<T>(Action<T> answer) where T : Form
         {
             Timer timer = new Timer();
             timer.Interval = 50;
             timer.Tick += delegate
             {
-                foreach (Form f in Application.OpenForms)
+                for (int i = Application.OpenForms.Count - 1; i >= 0; i--)
                 {
-                    if (f.Modal && f.Visible)
+                    Form f = Application.OpenForms[i];
+                    if (f is T && f.Modal && f.Visible)
                     {
                         timer.Stop();
                         timer.Dispose();
-                        answer(f);
+                        answer((T)f);
                         return;
                     }
                 }
             };
             timer.Start();
+        }
+
+        public static void WhenModal(Action<Form> answer)
+        {
+            WhenModal<Form>(answer);
         }
 
         /// <summary>

@@ -262,7 +262,7 @@ namespace ThrottleLibrary.Conf
                             Image up = null;
                             if (File.Exists(picture))
                             {
-                                Bitmap pictureci = new Bitmap(picture);
+                                Bitmap pictureci = new Bitmap(new FileInfo(picture).FullName);
 
                                 // Divisor that makes the preview 100 / Scale pixels wide. With
                                 // Scale 1, a 300-pixel-wide picture gives scale 3 and a 100-pixel
@@ -348,8 +348,11 @@ namespace ThrottleLibrary.Conf
                 DialogResult walkingThrough = MessageBox.Show("Do you want to permanently remove the theme " + ci.checkbox.Text + "?", "Delete widget", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                 if (DialogResult.Yes == walkingThrough)
                 {
-                    // Clears the check mark before the folder is deleted from disk.
+                    // Clears the check mark before the folder is deleted from disk, without th_Changed,
+                    // so the selection stays on a theme that still exists.
+                    ci.checkbox.Changed -= new EventHandler(th_Changed);
                     ci.checkbox.Value="false";
+                    if (selected == ci.checkbox) selected = null;
                     DirectoryInfo di = new DirectoryInfo((ci as TLControl).Name);
                     di.Delete(true);
                     TLContainer folder = ci.Tag as TLControl as TLContainer;

@@ -161,7 +161,7 @@ namespace ThrottleLibrary.Conf{
                 if (File.Exists(imagen)){
                     // ScaleImage disposes the loaded file bitmap, so only the scaled copy is kept
                     // in Resources and freed when the dialog closes.
-                    bp = ScaleImage(new Bitmap(imagen),Scale);
+                    bp = ScaleImage(new Bitmap(new FileInfo(imagen).FullName),Scale);
                     Resources.Add(bp);
                 }
                 string widget = new FileInfo(widgetDir).Name;
