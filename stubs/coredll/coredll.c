@@ -195,3 +195,29 @@ int FreeLibrary(void *lib)
 {
     return dlclose(lib) == 0;
 }
+
+extern int GdipGraphicsClear(void *graphics, unsigned int argb);
+
+typedef struct { void *hIcon; } SHFILEINFO_HEAD;
+
+/* The shell's icon of a file: a plain 32x32 (16x16 when small) icon, the same for every file. */
+void *SHGetFileInfo(const char *path, unsigned int attributes, SHFILEINFO_HEAD *info, unsigned int size, unsigned int flags)
+{
+    void *bitmap, *graphics;
+    int side = (flags & 1) ? 16 : 32;
+
+    if (!(flags & 0x100))
+        return NULL;
+    if (GdipCreateBitmapFromScan0(side, side, 0, PixelFormat32bppARGB, NULL, &bitmap) != 0)
+        return NULL;
+    GdipGetImageGraphicsContext(bitmap, &graphics);
+    GdipGraphicsClear(graphics, 0xFF7090B0);
+    GdipDeleteGraphics(graphics);
+    info->hIcon = bitmap;
+    return bitmap;
+}
+
+int DestroyIcon(void *icon)
+{
+    return icon != NULL && GdipDisposeImage(icon) == 0;
+}

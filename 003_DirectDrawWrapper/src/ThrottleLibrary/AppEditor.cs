@@ -61,7 +61,7 @@ namespace ThrottleLibrary
 
                 TLAdvancedInput add = new TLAdvancedInput();
                 add.Value = "Add application";
-                add.Tag = name;
+                add.Tag = cat.GetPartialName();
                 add.Clicked += new MouseEventHandler(add_Clicked);
                 section.Add(add);
                 foreach (App app in cat.GetOrderedAppList())

@@ -131,7 +131,9 @@ namespace ThrottleLibrary
 
             App _app = new App();
 
-            if (this.app != null) _app = this.app;
+            // An edited app leaves the database under its old name and path before they change, so
+            // that it replaces its old entry rather than being added twice.
+            if (this.app != null) { _app = this.app; AppDB.GetInstance().removeApp(_app); }
 
             // An empty path or icon leaves the field as it was on the App instead of clearing it.
             if (exec.Text.Length > 0)
@@ -143,9 +145,6 @@ namespace ThrottleLibrary
             _app.Categories = categorias.Text;
             _app.Title = nombre.Text;
 
-                // Remove comes before add, so the edited app replaces its old entry rather than
-                // being added twice.
-                AppDB.GetInstance().removeApp(_app);
                 AppDB.GetInstance().addApp(_app);
 
             (((Editar_Nueva_Listener)this.Owner)).LoadCategories();

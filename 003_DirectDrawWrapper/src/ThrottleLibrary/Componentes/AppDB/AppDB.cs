@@ -56,8 +56,8 @@ namespace ThrottleLibrary.Componentes.AppDB
 			UpdatingWorker = new UpdatingWindow();
 			instance = this;
 			// A missing registry value yields an empty string, which puts the data files under the
-			// root folder.
-			appDBPath = readKey("HKEY_LOCAL_MACHINE\\Software\\ThrottleLauncher\\AppDBPath").ToString();
+			// root folder, the one that holds My Documents.
+			appDBPath = Path.GetDirectoryName(PlatformAPIs.GetFolderPath(PlatformAPIs.CSIDL_PERSONAL)).TrimEnd('\\') + readKey("HKEY_LOCAL_MACHINE\\Software\\ThrottleLauncher\\AppDBPath").ToString();
 			EnsureDir(GetPngDir());
 			EnsureDir(GetLnkDir());
 			load(GetAppDir());
@@ -127,7 +127,7 @@ namespace ThrottleLibrary.Componentes.AppDB
 		}
 		private int countSMFiles()
 		{
-			String SMDir = System.Environment.GetFolderPath(Environment.SpecialFolder.StartMenu);
+			String SMDir = PlatformAPIs.GetFolderPath(PlatformAPIs.CSIDL_STARTMENU);
 			DirectoryInfo di = new DirectoryInfo(SMDir);
 			return countFiles(di);
 		}
@@ -353,7 +353,7 @@ namespace ThrottleLibrary.Componentes.AppDB
 		}
 		public bool ImportFromSM()
 		{
-			String SMDir = System.Environment.GetFolderPath(Environment.SpecialFolder.StartMenu);
+			String SMDir = PlatformAPIs.GetFolderPath(PlatformAPIs.CSIDL_STARTMENU);
 			DirectoryInfo di = new DirectoryInfo(SMDir);
 			return createApps(di, "#");
 		}

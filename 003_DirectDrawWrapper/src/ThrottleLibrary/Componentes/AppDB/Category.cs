@@ -96,9 +96,8 @@ namespace ThrottleLibrary.Componentes.AppDB {
 				
             if (orderlist.Contains(app.Id)) {
                 ind = orderlist.IndexOf(app.Id);
-                // With Count 3, only index 0 moves. Apps in the last two positions stay where they
-                // are.
-                if (ind < orderlist.Count - 2) {
+                // The last app stays where it is.
+                if (ind < orderlist.Count - 1) {
                     orderlist.Remove(app.Id);
                     orderlist.Insert(ind	+ 1, app.Id);
                 }
