@@ -17,7 +17,7 @@ namespace Tests
         static DeviceTest()
         {
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryFolder);
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(Repo, "stubs/bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Repo, "stubs/browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
         }
 
         protected DeviceTest()
