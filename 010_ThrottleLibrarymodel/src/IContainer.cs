@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Timers;
 using ThrottleLibrary.Util;
 using ThrottleLibrary.Util.Images;
-using ThrottleLibrary.model.anim;
 using ThrottleLibrary.model.layout;
 using ThrottleLibrary.model.physics;
 using ThrottleLibrary.model.inst;

@@ -221,3 +221,39 @@ int DestroyIcon(void *icon)
 {
     return icon != NULL && GdipDisposeImage(icon) == 0;
 }
+
+extern int GdipCreateFromHDC(void *hdc, void **graphics);
+extern int BitBlt(void *dest, int x, int y, int w, int h, void *src, int sx, int sy, unsigned int rop);
+extern int GdipCreateImageAttributes(void **attributes);
+extern int GdipSetImageAttributesColorMatrix(void *attributes, int type, int enable, const float *matrix, const float *gray, int flags);
+extern int GdipDisposeImageAttributes(void *attributes);
+extern int GdipDrawImageRectRectI(void *graphics, void *image, int dx, int dy, int dw, int dh, int sx, int sy, int sw, int sh, int unit, void *attributes, void *callback, void *data);
+
+typedef struct { unsigned char op, flags, alpha, format; } BLENDFUNCTION;
+
+/* Device contexts here are libgdiplus graphics, busy while their owners hold them, so each is
+ * drawn through a graphics of its own: the source area is copied with libgdiplus's BitBlt, then
+ * drawn over the destination with the constant alpha. */
+int AlphaBlend(void *hdcDest, int x, int y, int w, int h, void *hdcSrc, int sx, int sy, int sw, int sh, BLENDFUNCTION bf)
+{
+    void *bitmap, *graphics, *attributes, *dest, *src;
+    float matrix[25] = { 1,0,0,0,0, 0,1,0,0,0, 0,0,1,0,0, 0,0,0,1,0, 0,0,0,0,1 };
+    int ok;
+
+    if (GdipCreateBitmapFromScan0(sw, sh, 0, PixelFormat32bppARGB, NULL, &bitmap) != 0)
+        return 0;
+    GdipGetImageGraphicsContext(bitmap, &graphics);
+    GdipCreateFromHDC(hdcSrc, &src);
+    BitBlt(graphics, 0, 0, sw, sh, src, sx, sy, 0x00CC0020);
+    GdipDeleteGraphics(src);
+    GdipDeleteGraphics(graphics);
+    GdipCreateFromHDC(hdcDest, &dest);
+    matrix[18] = bf.alpha / 255.0f;
+    GdipCreateImageAttributes(&attributes);
+    GdipSetImageAttributesColorMatrix(attributes, 0, 1, matrix, NULL, 0);
+    ok = GdipDrawImageRectRectI(dest, bitmap, x, y, w, h, 0, 0, sw, sh, 2, attributes, NULL, NULL) == 0;
+    GdipDeleteGraphics(dest);
+    GdipDisposeImageAttributes(attributes);
+    GdipDisposeImage(bitmap);
+    return ok;
+}

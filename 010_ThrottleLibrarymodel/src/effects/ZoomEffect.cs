@@ -22,11 +22,11 @@ namespace ThrottleLibrary.model.effects
 
         void macro_StatusChanged(RootObject sender, TLStatusChangedArgs args)
         {
-            if (args.NewState == style.States.Pressed ||args.NewState == style.States.Selected )
+            if (args.NewState == States.Pressed ||args.NewState == States.Selected )
             {                
                 SetScale(macro);
             }
-            else if (args.OldState == style.States.Pressed || args.OldState == style.States.Selected)
+            else if (args.OldState == States.Pressed || args.OldState == States.Selected)
             {                
                 ResetScale(macro);
             }

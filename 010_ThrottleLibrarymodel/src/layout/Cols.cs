@@ -146,7 +146,7 @@ namespace ThrottleLibrary.model.layout
 
             foreach (RootObject ro in Container.Items)
             {
-                if ( (ro is model.inst.Dummy) == false)
+                if ( (ro is Dummy) == false)
                 {
                     AddItem(ro);
                 }
@@ -292,10 +292,12 @@ namespace ThrottleLibrary.model.layout
                 if (obj.ColSpan >0)
                 {
                      
-                    if (count >= NumCols || obj is model.macros.Separator)
+                    if (count >= NumCols || obj is model.macros.Separator || obj is model.macros.PageBreak)
                     {
                         count = 0;
                         Rows.Add(new Row());
+                        // A page break's row starts a new page.
+                        Rows[Rows.Count - 1].IsPageBreak = obj is model.macros.PageBreak;
                     }
                     if (Rows.Count == 0)
                     {

@@ -52,7 +52,7 @@ namespace ThrottleLibrary.model.layout {
                 // Separators with a direction other than Normal do not take part in width or
                 // placement.
                 if (c.Cell.Object is Separator) {
-                    doEval=(c.Cell.Object as Separator).Direction == Separator.Dir.Normal;
+                    doEval=(c.Cell.Object as Separator).Direction == Separator.VERTICAL;
                 }
                 if (doEval) {
                     // A cell's first column resets its accumulated width so widths from an earlier
@@ -82,7 +82,7 @@ namespace ThrottleLibrary.model.layout {
             foreach (PartialCell c in this) {
                 bool doEval = true;
                 if (c.Cell.Object is Separator) {
-                    doEval=(c.Cell.Object as Separator).Direction == Separator.Dir.Normal;
+                    doEval=(c.Cell.Object as Separator).Direction == Separator.VERTICAL;
                 }
                 if (doEval) {
                     if (c.count == 0) {

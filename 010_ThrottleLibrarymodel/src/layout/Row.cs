@@ -45,7 +45,7 @@ namespace ThrottleLibrary.model.layout
             {
                 bool interchangeable=true;
                 if (pc.Cell.Object is Separator)
-                    interchangeable = ((Separator)pc.Cell.Object).Direction == System.Windows.Forms.Orientation.Vertical;
+                    interchangeable = ((Separator)pc.Cell.Object).Direction == Separator.HORIZONTAL;
                 if (interchangeable)
                 {
                     // count 0 marks the cell's first row, so its accumulated height starts over
@@ -76,7 +76,7 @@ namespace ThrottleLibrary.model.layout
             {
                 bool interchangeable = true;
                 if (pc.Cell.Object is Separator)
-                    interchangeable = ((Separator)pc.Cell.Object).Direction == System.Windows.Forms.Orientation.Vertical;
+                    interchangeable = ((Separator)pc.Cell.Object).Direction == Separator.HORIZONTAL;
                 // Only the first row of a spanned cell positions the object; later rows only add
                 // height.
                 if (interchangeable && pc.count == 0)

@@ -81,7 +81,7 @@ namespace ThrottleLibrary.model.macros {
 		public void LoadAnimation() {
             // Cleared before the file check, so a failed load is not repeated on each paint.
             forceLoad = false;
-            string fileName=(string)StateHelper.ReplaceSpecial(Node.Attributes[ "path" ].InnerText);
+            string fileName=Tools.ParsePath(StateHelper.ReplaceSpecial(Node.Attributes[ "path" ].InnerText));
             Imaging.AnimatedPicture img;
             // Only a ".mng" suffix picks the MNG decoder; any other name is read as APNG.
             if (fileName.EndsWith(".mng")) {

@@ -7,8 +7,6 @@ using System.Diagnostics;
 using ThrottleLibrary.model;
 using ThrottleLibrary.util;
 using ThrottleLibrary.model.effects;
-using ThrottleLibrary.graphlib.Iconos;
-using ThrottleLibrary.utils;
 
 using ThrottleLibrary.Util.Images;
 

@@ -3,10 +3,8 @@ using System.Xml;
 using ThrottleLibrary.model;
 using ThrottleLibrary.util;
 using ThrottleLibrary.model.effects;
-using ThrottleLibrary.graphlib.Iconos;
 using System.IO;
 using System.Xml.XPath;
-using ThrottleLibrary.utils;
 
 using ThrottleLibrary.Util.Images;
 using System.Collections.Generic;
@@ -167,7 +165,7 @@ namespace ThrottleLibrary.model.macros {
 			base.Init(lp);
 			MyImage = new Image();
 			MyImage.AutoSize = false;
-			Panel auxPanel = new Panel();
+			inst.Panel auxPanel = new inst.Panel();
 			StatusChanged+=Icono_StatusChanged;
             if (Skin.SelImage != null) {
                 SelectionBackground = new Image();

@@ -57,7 +57,7 @@ namespace ThrottleLibrary.model.macros
                 System.String exec = null;
                 System.String reqParams = "";
 
-                System.String m_path = ThrottleLibrary.Util.Config.Solve(Node.Attributes["path"].InnerText);
+                System.String m_path = Tools.ParsePath(ThrottleLibrary.Util.Config.Solve(Node.Attributes["path"].InnerText));
 
                 if (Node.Attributes["exec"] != null)
                 {

@@ -162,7 +162,7 @@ namespace ThrottleLibrary.model.macros
                 this.spacing = Config.Current.VGACompat * Int32.Parse(Node.Attributes["spacing"].InnerText);
             }
 
-            this.BeforePaint += new ThrottleLibrary.Util.TLPaintEventHandler(Texto_BeforePaint);
+            this.BeforePaint += new ThrottleLibrary.model.TLPaintEventHandler(Texto_BeforePaint);
 
             // When no text size is given, the element's own size minus the margin is used. A size
             // that is still zero switches the Text child to autosize on that axis.
@@ -200,10 +200,10 @@ namespace ThrottleLibrary.model.macros
             
             // On dispose, every source is unregistered and unsubscribed, and the list is set to
             // null so this runs only once.
-            this.Disposed += new ThrottleLibrary.Util.TLEventHandler(Texto_Disposed);
+            this.Disposed += new ThrottleLibrary.model.TLEventHandler(Texto_Disposed);
         }
 
-        private void Texto_Disposed(ThrottleLibrary.Util.RootObject sender, ThrottleLibrary.Util.TLEventArgs args)
+        private void Texto_Disposed(ThrottleLibrary.model.RootObject sender, ThrottleLibrary.model.TLEventArgs args)
         {
             if (changeable != null)
             {
@@ -216,7 +216,7 @@ namespace ThrottleLibrary.model.macros
             }
         }
 
-        private void Texto_BeforePaint(ThrottleLibrary.Util.RootObject sender, ThrottleLibrary.Util.TLPaintEventArgs args)
+        private void Texto_BeforePaint(ThrottleLibrary.model.RootObject sender, ThrottleLibrary.model.TLPaintEventArgs args)
         {
             // A fixed-size Text with zero height gets the measured height of its value on the
             // first paint.

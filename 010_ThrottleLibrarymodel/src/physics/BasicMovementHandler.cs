@@ -125,7 +125,7 @@ namespace ThrottleLibrary.model.physics
             if (BoundedContainer is ThrottleLibrary.model.IMacro)
             {
                 Name = (BoundedContainer as ThrottleLibrary.model.IMacro).Name;
-                if (Name == null || Name.Length < 0)
+                if (Name == null || Name.Length == 0)
                     Name = null;
             }
             

@@ -1,6 +1,5 @@
 using System;
 using ThrottleLibrary.model.effects;
-using ThrottleLibrary.model.macros.transitions;
 
 namespace ThrottleLibrary.model.physics.movements
 {

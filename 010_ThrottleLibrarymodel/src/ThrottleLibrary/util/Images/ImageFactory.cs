@@ -20,6 +20,14 @@ namespace ThrottleLibrary.Util.Images {
 			return ret;
 		}
 
+		/// <summary>
+		/// An image of its own, not shared with other users of the path.
+		/// </summary>
+		public static ThrottleImage GetInstanceUnwrapped(string Path) {
+			Bitmap b = ThrottleImageCache.Load(Path);
+			return b == null ? null : new ThrottleImage(b);
+		}
+
 		public static ThrottleImage GetUUIDInstance(string Path) {
 			return null;
 		}

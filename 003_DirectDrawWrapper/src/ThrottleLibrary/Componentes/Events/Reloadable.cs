@@ -1,0 +1,10 @@
+namespace ThrottleLibrary.Componentes.Events
+{
+    /// <summary>
+    /// Something a script's Reload builds anew from its source.
+    /// </summary>
+    public interface Reloadable
+    {
+        void Reload();
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace ThrottleLibrary.Util
+{
+    public class ThrottleChangedEventsArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace ThrottleLibrary.model.layout
+{
+    public enum ColumnAlignment { Left, Middle, Right }
+}
