@@ -47,6 +47,7 @@ namespace ThrottleLauncher
             Form form = new Form();
             form.Text = "ThrottleLauncher";
             form.FormBorderStyle = FormBorderStyle.None;
+            form.StartPosition = FormStartPosition.Manual;
             form.Bounds = Screen.PrimaryScreen.Bounds;
             PageContainerWrapper window = new PageContainerWrapper(configuration, background);
             window.Dock = DockStyle.Fill;

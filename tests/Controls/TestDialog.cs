@@ -20,16 +20,16 @@ namespace Tests
             return form;
         }
 
-        static void Mouse(Form f, string handler, Point p, int clicks)
+        static void Mouse(Control f, string handler, Point p, int clicks)
         {
             typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(f, new object[] { new MouseEventArgs(MouseButtons.Left, clicks, p.X, p.Y, 0) });
         }
 
-        public static void Down(Form f, Point p) { Mouse(f, "OnMouseDown", p, 1); }
-        public static void MoveTo(Form f, Point p) { Mouse(f, "OnMouseMove", p, 0); }
-        public static void Up(Form f, Point p) { Mouse(f, "OnMouseUp", p, 1); }
-        public static void Tap(Form f, Point p) { Down(f, p); Up(f, p); }
+        public static void Down(Control f, Point p) { Mouse(f, "OnMouseDown", p, 1); }
+        public static void MoveTo(Control f, Point p) { Mouse(f, "OnMouseMove", p, 0); }
+        public static void Up(Control f, Point p) { Mouse(f, "OnMouseUp", p, 1); }
+        public static void Tap(Control f, Point p) { Down(f, p); Up(f, p); }
 
         /// <summary>
         /// Taps the middle of a control anywhere in the dialog.

@@ -21,7 +21,10 @@ namespace ThrottleLibrary.Util
         {
             bitmap = new Bitmap(Math.Max(w, 1), Math.Max(h, 1), alpha ? PixelFormat.Format32bppArgb : PixelFormat.Format32bppRgb);
             graphics = Graphics.FromImage(bitmap);
+            // Under Mono the device context is the GDI+ graphics itself: it stays valid once
+            // released, and the graphics is not left busy.
             hdc = graphics.GetHdc();
+            graphics.ReleaseHdc(hdc);
             g = new TLGraphics(Graphics.FromImage(bitmap));
         }
 
@@ -73,7 +76,6 @@ namespace ThrottleLibrary.Util
 
         public void Dispose()
         {
-            graphics.ReleaseHdc(hdc);
             graphics.Dispose();
             g.Dispose();
             bitmap.Dispose();

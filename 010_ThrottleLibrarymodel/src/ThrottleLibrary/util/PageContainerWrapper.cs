@@ -67,25 +67,26 @@ namespace ThrottleLibrary.util
             mainContainer.Dock = ThrottleLibrary.model.Dock.Full;
             topLayer.Dock = ThrottleLibrary.model.Dock.Full;
 
-            foreach (RootObject ro in Tools.GetComponents(FlowStatements.Filter(configuration.ChildNodes, Config.Current), this))
+            // The pages come first, so that the global elements find the page showing.
+            List<RootObject> components = Tools.GetComponents(FlowStatements.Filter(configuration.ChildNodes, Config.Current), this);
+            foreach (RootObject ro in components)
             {
                 model.macros.Page page = ro as model.macros.Page;
-                if (page != null)
-                {
-                    mainContainer.Add(page);
-                    page.Init(pool);
-                    page.Dock = ThrottleLibrary.model.Dock.Full;
-                    page.Visible = false;
-                    pages.Add(page);
-                }
-                else
-                {
-                    topLayer.Add(ro);
-                    if (ro is IMacro) ((IMacro)ro).Init(pool);
-                }
+                if (page == null) continue;
+                mainContainer.Add(page);
+                page.Init(pool);
+                page.Dock = ThrottleLibrary.model.Dock.Full;
+                page.Visible = false;
+                pages.Add(page);
+            }
+            if (pages.Count > 0) CurrentPage = pages[0];
+            foreach (RootObject ro in components)
+            {
+                if (ro is model.macros.Page) continue;
+                topLayer.Add(ro);
+                if (ro is IMacro) ((IMacro)ro).Init(pool);
             }
             root.DoLoad();
-            if (pages.Count > 0) CurrentPage = pages[0];
 
             cycle.Interval = 40;
             cycle.Tick += new EventHandler(cycle_Tick);
