@@ -10,7 +10,7 @@ using ThrottleLibrary.Componentes.AppDB;
 using ThrottleLibrary.Conf;
 using Xunit;
 
-namespace Tests.Config
+namespace Tests.Configuration
 {
     public class AppEditorTests : DeviceTest
     {

@@ -10,7 +10,7 @@ using ThrottleControls.Controls;
 using ThrottleLibrary.Util;
 using Xunit;
 
-namespace Tests.Config
+namespace Tests.Configuration
 {
     public class ConfigProgramTests : DeviceTest
     {

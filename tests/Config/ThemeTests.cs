@@ -7,7 +7,7 @@ using ThrottleControls.Dialog;
 using ThrottleLibrary.Conf;
 using Xunit;
 
-namespace Tests.Config
+namespace Tests.Configuration
 {
     public class ThemeTests : DeviceTest
     {

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using System.Xml;
+using ThrottleLibrary;
+using ThrottleLibrary.Componentes.Events;
+using ThrottleLibrary.model;
+using ThrottleLibrary.model.macros;
+using ThrottleLibrary.model.macros.groups;
+using ThrottleLibrary.Util;
+using Xunit;
+using static Tests.Model.M;
+
+namespace Tests.Model
+{
+    public class ThemeRuntimeTests
+    {
+        [Fact]
+        public void ConfigurationVariablesComeFromVarsOrTheirDefaults()
+        {
+            Config config = UseConfig(
+                "<configuration height='120' hidebottombar='true' showselectedpage='true'><variables>" +
+                "<var name='Title' default='Home' type='string'/><var name='Columns' default='4' type='integer(2,6)'/></variables></configuration>",
+                "<vars><var name='Title' value='Start'/></vars>", "/x/setups/T");
+            config.AddVariables("Clock", Xml("<configuration><variables><var name='Caption' default='Tick'/></variables></configuration>"));
+            Assert.Same(config, Config.Current);
+            Assert.Equal("Start 4 Tick", Config.Solve("#@Title# #@Columns# #@Clock.Caption#"));
+            Assert.Equal("Hello #$Live#", config.parse("#L:Hello# #$Live#"));
+            Assert.Equal("", config.parse("#@Missing#"));
+            Assert.Equal(120, config.Height);
+            Assert.True(config.HideBottomBar && config.showselectedpage);
+            Assert.Equal("\\x\\setups\\T", config.path);
+        }
+
+        [Fact]
+        public void LiveValuesFillTextsAndTheirChangesReachThem()
+        {
+            Variables.Set("Test.Value", "7");
+            List<Changeable> changes;
+            ListenerPool pool = new ListenerPool();
+            Assert.Equal("n=7", "n=#$Test.Value#".ReplaceSpecial(out changes, pool));
+            int changed = 0;
+            changes[0].Changed += delegate { changed++; };
+            Variables.Set("Test.Value", "8");
+            Variables.Set("Test.Value", "8");
+            Assert.Equal(1, changed);
+            Assert.Equal("n=8", "n=#$Test.Value#".ReplaceSpecial());
+            Assert.Equal("", "#$Unset.Value#".ReplaceSpecial());
+            Assert.True(Variables.Exists("Unset.Value"));
+        }
+
+        [Fact]
+        public void FlowStatementsKeepOrDropIfElements()
+        {
+            Config config = UseConfig("<configuration><variables><var name='On' default='true'/><var name='Off' default='false'/></variables></configuration>");
+            XmlNode page = Xml("<page><!-- note --><icon name='a'/>text<if condition='#@On#'><icon name='b'/><if condition='#@Off#'><icon name='c'/></if></if><if condition='#@Off#'><icon name='d'/></if><icon name='e'/></page>");
+            List<string> names = FlowStatements.Filter(page.ChildNodes, config).ConvertAll(n => n.Attributes["name"].Value);
+            Assert.Equal(new[] { "a", "b", "e" }, names.ToArray());
+        }
+
+        [Fact]
+        public void ComponentsAreBuiltByElementName()
+        {
+            UseConfig();
+            XmlNode page = Xml("<page><page/><panel/><row/><icon/><text/><clock/><separator/><pagebreak/><folderfiles path='.'/><images/><recentapps/><variables/></page>");
+            List<RootObject> made = Tools.GetComponents(FlowStatements.Filter(page.ChildNodes, Config.Current), null);
+            Type[] types = { typeof(Page), typeof(Panel), typeof(Row), typeof(Icono), typeof(Texto), typeof(Clock), typeof(Separator), typeof(PageBreak), typeof(FolderFilesGroup), typeof(ImagesGroup), typeof(RecentAppsGroup) };
+            Assert.Equal(types, made.ConvertAll(r => r.GetType()).ToArray());
+        }
+    }
+}
