@@ -8,7 +8,7 @@ using ThrottleLibrary.Util;
 
 namespace ThrottleLauncher
 {
-    static class Program
+    public static class Program
     {
         const string KEY = "HKEY_LOCAL_MACHINE\\Software\\ThrottleLauncher\\";
 

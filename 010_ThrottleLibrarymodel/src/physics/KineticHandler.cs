@@ -150,8 +150,8 @@ namespace ThrottleLibrary.model.physics
                 }
             }
             // Reached when the glide has stopped or the pointer is down. A 300 ms animated move
-            // returns the content inside the bounds if any axis needed adjusting. After that the
-            // timer is removed.
+            // returns the content inside the bounds if any axis needed adjusting, and publishes
+            // the position it ends at. After that the timer is removed.
             if (!CheckBounds)
             {
                 bool outX = false;
@@ -160,7 +160,9 @@ namespace ThrottleLibrary.model.physics
                 int checkY = CheckValue(MovingObject.Y, MovingObject.Height, Container.Height, ref outY);
                 if (outX || outY)
                 {
-                    new movements.GoToMovement(MovingObject) { Time = 300, TargetX = checkX, TargetY = checkY }.Start();
+                    movements.GoToMovement back = new movements.GoToMovement(MovingObject) { Time = 300, TargetX = checkX, TargetY = checkY };
+                    back.Stoped += delegate { UpdateVariables(); };
+                    back.Start();
                 }
             }
             Timer.RemoveTimer(new EventHandler(timer_Tick));

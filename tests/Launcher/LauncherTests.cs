@@ -1,0 +1,164 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using ThrottleLibrary.model;
+using ThrottleLibrary.Util;
+using ThrottleLibrary.util;
+using Xunit;
+
+namespace Tests.Launcher
+{
+    /// <summary>
+    /// The launcher on the example theme of the stand-in device, driven as a user drives it.
+    /// </summary>
+    public class LauncherTests : DeviceTest, IDisposable
+    {
+        Form form;
+        PageContainerWrapper window;
+
+        public LauncherTests()
+        {
+            form = ThrottleLauncher.Program.Open(Path.Combine(Root, "Program Files/ThrottleLauncher/setups/Example"), "");
+            form.Show();
+            window = (PageContainerWrapper)form.Controls[0];
+            Pump(delegate { return false; }, 200);
+        }
+
+        public void Dispose()
+        {
+            form.Dispose();
+        }
+
+        static void Pump(Func<bool> done, int ms = 3000)
+        {
+            for (int t = 0; t < ms && !done(); t += 20)
+            {
+                Application.DoEvents();
+                ThrottleLibrary.model.physics.Timer.Tick(null, EventArgs.Empty);
+                Thread.Sleep(20);
+            }
+        }
+
+        static IMacro Find(string name)
+        {
+            return IMacro.FindObject(name);
+        }
+
+        static Point Middle(RootObject ro)
+        {
+            Point p = ro.AbsolutePosition;
+            return new Point(p.X + ro.Width / 2, p.Y + ro.Height / 2);
+        }
+
+        void Tap(string name)
+        {
+            Ui.Tap(window, Middle(Find(name)));
+        }
+
+        void Drag(Point from, Point to)
+        {
+            Ui.Down(window, from);
+            for (int i = 1; i <= 4; i++)
+                Ui.MoveTo(window, new Point(from.X + (to.X - from.X) * i / 4, from.Y + (to.Y - from.Y) * i / 4));
+            Ui.Up(window, to);
+        }
+
+        string Started()
+        {
+            string log = Path.Combine(Root, "Windows/started.log");
+            return File.Exists(log) ? File.ReadAllText(log) : "";
+        }
+
+        [Fact]
+        public void FirstPageShowsAndAnIconStartsItsProgram()
+        {
+            Assert.Equal("Home", window.CurrentPage.Name);
+            Bitmap shot = new Bitmap(window.Width, window.Height);
+            window.Cycle(new TLGraphics(Graphics.FromImage(shot)));
+            Point calc = Middle(Find("Calc"));
+            Assert.NotEqual(Color.Black.ToArgb(), shot.GetPixel(calc.X, calc.Y - 10).ToArgb());
+            Tap("Calc");
+            Pump(delegate { return Started().Contains("calc.exe"); });
+            Assert.Contains("calc.exe", Started());
+            Tap("Phone");
+            Pump(delegate { return Started().Contains("cprog.exe"); });
+            Assert.Contains("cprog.exe -n -url tel:+34600000101", Started());
+        }
+
+        [Fact]
+        public void PageButtonsSwitchPagesAndShowTheCurrentOne()
+        {
+            Assert.Equal(States.Selected, Find("HomeButton").Status);
+            Tap("SecondButton");
+            Assert.Equal("Second", window.CurrentPage.Name);
+            Assert.Equal(States.Selected, Find("SecondButton").Status);
+            Assert.Equal(States.Normal, Find("HomeButton").Status);
+            Assert.False(Find("Home").Visible);
+        }
+
+        [Fact]
+        public void RowsFlickInsideTheirBoundsAndPagedRowsSnap()
+        {
+            IContainer apps = (IContainer)Find("Apps");
+            RootObject strip = apps.Items[apps.Items.Count - 1];
+            Point start = Middle(apps);
+            Drag(start, new Point(start.X - 200, start.Y));
+            Pump(delegate { return false; }, 1500);
+            Assert.InRange(strip.X, apps.Width - strip.Width, -1);
+            // The live text shows the row's scroll.
+            Pump(delegate { return ((ThrottleLibrary.model.inst.Text)((IContainer)Find("Scroll")).Items[1]).Value == "Scroll " + (-strip.X); }, 1500);
+            Assert.Equal("Scroll " + (-strip.X), ((ThrottleLibrary.model.inst.Text)((IContainer)Find("Scroll")).Items[1]).Value);
+
+            IContainer paged = (IContainer)Find("Paged");
+            RootObject pages = paged.Items[paged.Items.Count - 1];
+            start = Middle(paged);
+            Drag(start, new Point(start.X - 150, start.Y));
+            Pump(delegate { return pages.X == -paged.Width; });
+            Assert.Equal(-paged.Width, pages.X);
+        }
+
+        [Fact]
+        public void SwipesAndClicksRunTheirScripts()
+        {
+            IMacro box = Find("Box");
+            int x = box.X;
+            // The finger going right is the OnSwipeLeft of the box, whose script moves it left.
+            Point start = Middle(Find("Toggle"));
+            Drag(start, new Point(start.X + 120, start.Y));
+            Pump(delegate { return box.X == x - 20 * Config.Current.VGACompat; });
+            Assert.Equal(x - 20 * Config.Current.VGACompat, box.X);
+
+            Tap("Toggle");
+            Assert.False(Find("Picture").Visible);
+            Tap("Toggle");
+            Assert.True(Find("Picture").Visible);
+
+            Tap("Hide");
+            Pump(delegate { return !box.Visible; });
+            Assert.Equal(0, box.Transparency);
+            Tap("Show");
+            Pump(delegate { return box.Transparency == 255; });
+            Assert.True(box.Visible);
+        }
+
+        [Fact]
+        public void GroupsShowTheirItemsAndReloadThem()
+        {
+            Tap("SecondButton");
+            Assert.Equal("Widget clock", ((ThrottleLibrary.model.inst.Text)((IContainer)Find("ClockCaption")).Items[1]).Value);
+            Assert.NotNull(Find("Notes"));
+            Assert.Null(Find("Later"));
+            File.WriteAllText(Path.Combine(Root, "My Documents/Later.txt"), "");
+            Tap("ReloadFiles");
+            Pump(delegate { return Find("Later") != null; });
+            Assert.NotNull(Find("Later"));
+
+            Registry.SetValue("HKEY_CURRENT_USER\\Software\\Microsoft\\Shell\\TaskSwitch", "0", Path.Combine(Root, "Windows/bubble.exe"));
+            Pump(delegate { return Find("bubble") != null; });
+            Assert.NotNull(Find("bubble"));
+        }
+    }
+}
