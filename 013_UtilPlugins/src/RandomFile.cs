@@ -39,10 +39,8 @@ namespace UtilPlugins {
                         timer.Enabled=true;
                         timer.Tick+=new EventHandler(timer_Tick);
                     }                    
-                    // The first fill is not committed. Only timer ticks and Update messages
-                    // commit.
-                    Update(false);
-                    MessageReceived+=new ThrottleMessage(RandomFile_MessageReceived);
+                    Update(true);
+                    MessageReceived+=new RowPlugin.ThrottleMessage(RandomFile_MessageReceived);
                 }
                 }catch(Exception){
                 }

@@ -22,7 +22,7 @@ namespace UtilPlugins {
             }
             // %l is filled in once here, so a later culture change has no effect on the URL.
             query=query.Replace("%l",System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
-            MessageReceived+=new ThrottleMessage(Search_MessageReceived);
+            MessageReceived+=new RowPlugin.ThrottleMessage(Search_MessageReceived);
         }
 
         void Search_MessageReceived(Dictionary<string, string> arguments) {

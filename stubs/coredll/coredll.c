@@ -223,7 +223,16 @@ int DestroyIcon(void *icon)
 }
 
 extern int GdipCreateFromHDC(void *hdc, void **graphics);
-extern int BitBlt(void *dest, int x, int y, int w, int h, void *src, int sx, int sy, unsigned int rop);
+typedef int (*BitBltFunction)(void *dest, int x, int y, int w, int h, void *src, int sx, int sy, unsigned int rop);
+
+/* libgdiplus's own BitBlt, between two graphics. */
+static BitBltFunction gdiplus_bitblt(void)
+{
+    static BitBltFunction f;
+    if (f == NULL)
+        f = (BitBltFunction)dlsym(dlopen("libgdiplus.so.0", RTLD_NOW), "BitBlt");
+    return f;
+}
 extern int GdipCreateImageAttributes(void **attributes);
 extern int GdipSetImageAttributesColorMatrix(void *attributes, int type, int enable, const float *matrix, const float *gray, int flags);
 extern int GdipDisposeImageAttributes(void *attributes);
@@ -244,7 +253,7 @@ int AlphaBlend(void *hdcDest, int x, int y, int w, int h, void *hdcSrc, int sx, 
         return 0;
     GdipGetImageGraphicsContext(bitmap, &graphics);
     GdipCreateFromHDC(hdcSrc, &src);
-    BitBlt(graphics, 0, 0, sw, sh, src, sx, sy, 0x00CC0020);
+    gdiplus_bitblt()(graphics, 0, 0, sw, sh, src, sx, sy, 0x00CC0020);
     GdipDeleteGraphics(src);
     GdipDeleteGraphics(graphics);
     GdipCreateFromHDC(hdcDest, &dest);
@@ -257,3 +266,32 @@ int AlphaBlend(void *hdcDest, int x, int y, int w, int h, void *hdcSrc, int sx, 
     GdipDisposeImage(bitmap);
     return ok;
 }
+
+/* Copies between two device contexts, each drawn through a graphics of its own. */
+int BitBlt(void *hdcDest, int x, int y, int w, int h, void *hdcSrc, int sx, int sy, unsigned int rop)
+{
+    void *dest, *src;
+    int ok;
+    if (GdipCreateFromHDC(hdcDest, &dest) != 0)
+        return 0;
+    if (GdipCreateFromHDC(hdcSrc, &src) != 0) {
+        GdipDeleteGraphics(dest);
+        return 0;
+    }
+    ok = gdiplus_bitblt()(dest, x, y, w, h, src, sx, sy, rop) == 0;
+    GdipDeleteGraphics(src);
+    GdipDeleteGraphics(dest);
+    return ok;
+}
+
+/* The program's windows are Mono's: native window calls find none of the phone's. */
+int DestroyWindow(void *hwnd) { return 0; }
+int GetWindowRect(void *hwnd, RECT *rect) { memset(rect, 0, sizeof(*rect)); return 0; }
+int SetWindowPos(void *hwnd, void *after, int x, int y, int cx, int cy, unsigned int flags) { return 0; }
+void *SetParent(void *child, void *parent) { return NULL; }
+void *FindWindow(const char *className, const char *windowName) { return NULL; }
+int PostMessage(void *hwnd, unsigned int msg, void *wparam, void *lparam) { return 0; }
+
+/* TDLTools2: a Today item's DLL is the phone's; none is installed here. */
+void *CallTodayPlugin(void *hwnd, const char *dll, const char *name) { return NULL; }
+int GetHeight(void) { return 0; }

@@ -8,6 +8,7 @@ using System.Xml;
 using ThrottleLibrary.model;
 using ThrottleLibrary.model.macros;
 using ThrottleLibrary.model.macros.groups;
+using ThrottleLibrary.model.macros.plugins;
 using ThrottleLibrary.Util;
 using ThrottleLibrary.util;
 
@@ -50,6 +51,7 @@ namespace ThrottleLibrary
                     case "folderfiles": ro = new FolderFilesGroup(node, gc); break;
                     case "images": ro = new ImagesGroup(node, gc); break;
                     case "recentapps": ro = new RecentAppsGroup(node, gc); break;
+                    case "plugin": ro = new PluginMacro(node, gc); break;
                 }
                 if (ro != null) components.Add(ro);
             }

@@ -135,6 +135,7 @@ namespace ThrottleLibrary.model.macros.plugins
         }
         private string DllPath;
         private string ClassName;
+        private string name;
         private Dictionary<string, string> arguments;
 
         /// <summary>
@@ -199,6 +200,8 @@ namespace ThrottleLibrary.model.macros.plugins
                 {
                     ap = ((ActionPlugin)Activator.CreateInstance(type));
                     //initialize it with its arguments
+                    if (ap is DataSource)
+                        ((DataSource)ap).SetStore(new PluginStore(name, globalContainer));
                     ap.Init(arguments);
                     Debug.WriteLine("ACtionPlugin loaded");
                 }
@@ -243,6 +246,7 @@ namespace ThrottleLibrary.model.macros.plugins
             if (xn.Attributes["path"] != null)
                 DllPath = xn.Attributes["path"].InnerText;
             ClassName = xn.Attributes["class"].InnerText;
+            name = xn.Attributes["name"] == null ? ClassName : Config.Current.parse(xn.Attributes["name"].InnerText);
             
             //Create a dictionary with the arguments passed
             arguments = new Dictionary<string, string>();
@@ -517,7 +521,7 @@ namespace ThrottleLibrary.model.macros.plugins
                 {
                     try
                     {
-                        this.assemblies[path] = Assembly.LoadFrom(path);
+                        this.assemblies[path] = Assembly.LoadFrom(path.Replace('\\', Path.DirectorySeparatorChar));
                     }
                     catch (Exception e)
                     {
@@ -525,11 +529,8 @@ namespace ThrottleLibrary.model.macros.plugins
                         return null;
                     }
                     if (!recurring) {
-                        string codeBase = assemblies[path].GetName().CodeBase;
-                        
-                        // The folder is the code base cut at its last backslash, so this expects a
-                        // Windows-style path with at least one backslash.
-                        foreach (var p in Directory.GetFiles(codeBase.Substring(0, codeBase.LastIndexOf("\\")), "*.dll"))
+                        // The other assemblies in the plugin's folder are loaded with it.
+                        foreach (var p in Directory.GetFiles(Path.GetDirectoryName(assemblies[path].Location), "*.dll"))
                         {
                             _Load(p, true);
                         }

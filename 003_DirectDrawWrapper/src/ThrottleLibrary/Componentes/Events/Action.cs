@@ -5,6 +5,7 @@ using System.IO;
 using Microsoft.WindowsMobile.PocketOutlook;
 using ThrottleLibrary.model;
 using ThrottleLibrary.model.macros;
+using ThrottleLibrary.model.macros.plugins;
 using ThrottleLibrary.Util;
 
 namespace ThrottleLibrary.Componentes.Events
@@ -13,7 +14,8 @@ namespace ThrottleLibrary.Componentes.Events
     /// One thing an event does: start a program or file with its parameters, or, when execute
     /// starts with ':', an internal command: ":page" shows the page named by the parameters,
     /// ":Call" dials the number, ":ExecuteHFModule" shows the contact of that id, ":Script" runs
-    /// "object:Command(args)" through the ScriptHandler.
+    /// "object:Command(args)" through the ScriptHandler, ":Plugin" sends "name:message" to the named
+    /// plugin as {"parameters": message}.
     /// </summary>
     public class Action
     {
@@ -28,7 +30,8 @@ namespace ThrottleLibrary.Componentes.Events
             Page,
             Call,
             ExecuteHFModule,
-            Script
+            Script,
+            Plugin
         }
 
         public static BasicObjectScriptHandler ScriptHandler;
@@ -89,6 +92,13 @@ namespace ThrottleLibrary.Componentes.Events
                     return false;
                 case Actions.Script:
                     ScriptHandler.ExecuteAction(p);
+                    return true;
+                case Actions.Plugin:
+                    PluginMacro plugin = ScriptHandler.FindObject(p.Substring(0, p.IndexOf(':'))) as PluginMacro;
+                    if (plugin == null) return false;
+                    Dictionary<string, string> message = new Dictionary<string, string>();
+                    message["parameters"] = p.Substring(p.IndexOf(':') + 1);
+                    plugin.SendMessage(message);
                     return true;
             }
             return false;
