@@ -16,6 +16,11 @@ namespace Microsoft.WindowsMobile.PocketOutlook
             get { return new ContactFolder(doc); }
         }
 
+        public AppointmentFolder Appointments
+        {
+            get { return new AppointmentFolder(doc); }
+        }
+
         public void Dispose()
         {
         }

@@ -1,10 +1,12 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using ThrottleLibrary.model;
+using ThrottleLibrary.model.macros.plugins;
 using ThrottleLibrary.Util;
 using ThrottleLibrary.util;
 using Xunit;
@@ -142,6 +144,58 @@ namespace Tests.Launcher
             Tap("Show");
             Pump(delegate { return box.Transparency == 255; });
             Assert.True(box.Visible);
+        }
+
+        static string TextOf(string name)
+        {
+            return ((ThrottleLibrary.model.inst.Text)((IContainer)Find(name)).Items[1]).Value;
+        }
+
+        [Fact]
+        public void PluginsShowTheirValuesAndRowPluginsTheirWindows()
+        {
+            for (int i = 0; i < 30; i++)
+                File.WriteAllText(Path.Combine(Root, "My Documents/Doc" + i + ".txt"), "");
+            Tap("PluginsButton");
+            Pump(delegate { return TextOf("MoonText") != "Moon phase  of 28" && TextOf("RandomText") != ""; });
+            Assert.Matches("^Moon phase ([0-9]|1[0-9]|2[0-7]) of 28$", TextOf("MoonText"));
+            string file = TextOf("RandomText");
+            Assert.True(File.Exists(Path.Combine(Root, "My Documents/" + file)));
+            for (int i = 0; i < 10 && TextOf("RandomText") == file; i++)
+            {
+                Tap("Another");
+                Pump(delegate { return TextOf("RandomText") != file; }, 300);
+            }
+            Assert.NotEqual(file, TextOf("RandomText"));
+
+            // The calendar: a swipe to the left shows the next month, whose first shown day a tap opens.
+            Control calendar = window.Controls.Cast<Control>().First(c => c is ThrottleLauncher.PluginFrameWork.RowPlugin && !(c is TodayPluginWrapper));
+            // Shown, it takes the screen's width.
+            Pump(delegate { return calendar.Visible && calendar.Width == Screen.PrimaryScreen.Bounds.Width; });
+            Assert.True(calendar.Visible);
+            Assert.Equal(Find("Calendar").AbsolutePosition, calendar.Location);
+            Ui.Down(calendar, new Point(calendar.Width - 10, 60));
+            for (int x = calendar.Width - 40; x > 0; x -= 40)
+                Ui.MoveTo(calendar, new Point(x, 60));
+            Ui.Up(calendar, new Point(10, 60));
+            Pump(delegate { return false; }, 200);
+            int zoom = Screen.PrimaryScreen.WorkingArea.Width > 320 ? 2 : 1;
+            float cellWidth = (calendar.Width - 20 * zoom) / 7, cellHeight = (calendar.Height - 20 * zoom) / 6;
+            Ui.Tap(calendar, new Point((int)(10 * zoom + cellWidth * 3.5), (int)(10 * zoom + cellHeight * 1.5)));
+            DateTime first = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(1);
+            while (first.DayOfWeek != System.Globalization.DateTimeFormatInfo.CurrentInfo.FirstDayOfWeek) first = first.AddDays(-1);
+            string opened = "poutlook.exe calendar -d" + first.AddDays(3).ToString("yyyyMMdd") + " -vd";
+            Pump(delegate { return Started().Contains(opened); });
+            Assert.Contains(opened, Started());
+
+            // The Today item is not installed: the wrapper holds no window and keeps its place.
+            TodayPluginWrapper today = window.Controls.OfType<TodayPluginWrapper>().Single();
+            Assert.Equal(IntPtr.Zero, today.plugin.hwndCustom);
+            Assert.Equal(20 * Config.Current.VGACompat, today.Height);
+
+            Tap("HomeButton");
+            Pump(delegate { return !calendar.Visible; });
+            Assert.False(calendar.Visible);
         }
 
         [Fact]
