@@ -6,6 +6,7 @@ using System.Diagnostics;
 using Microsoft.WindowsMobile.Status;
 using Microsoft.WindowsMobile.PocketOutlook;
 using OpenNETCF.WindowsCE.POOM;
+using ThrottleLauncher.PluginFrameWork;
 
 
 
@@ -164,7 +165,7 @@ namespace TLPlugins
 			if (type != Types.DayNames)
 			{
 				Disposed += new EventHandler(Calendar_Disposed);
-				MessageReceived += new ThrottleMessage(Calendar_MessageReceived);
+				MessageReceived += new RowPlugin.ThrottleMessage(Calendar_MessageReceived);
 
 				dateListener = new SystemState(SystemProperty.TimeDay, true);
 				dateListener.Changed += new ChangeEventHandler(dateListener_Changed);
@@ -192,7 +193,7 @@ namespace TLPlugins
 
 		private void POOMHelper_OutlookItemChanged(PIMNotificationMessage notification, PIMItemType itemType, int itemOID,int databaseOID)
 		{
-			if (itemType == PIMItemType.Appointment)
+			if (itemType == PIMItemType.Calendar)
 			{
 				Debug.WriteLine("Calendar item change detected!");
 				DoUpdate();
@@ -207,7 +208,7 @@ namespace TLPlugins
 		private void Calendar_Disposed(object sender, EventArgs e)
 		{
 			Disposed -= new EventHandler(Calendar_Disposed);
-			MessageReceived -= new ThrottleMessage(Calendar_MessageReceived);
+			MessageReceived -= new RowPlugin.ThrottleMessage(Calendar_MessageReceived);
 
 			OpenNETCF.WindowsCE.POOM.POOMHelper.OutlookItemChanged -= new OutlookItemChangeDelegate(POOMHelper_OutlookItemChanged);
 		
@@ -289,6 +290,7 @@ namespace TLPlugins
 				Store.Set(c, "Shortest", shortDayNames[n]);
 				Store.Set(c, "Name", fullDayNames[n]);				
 			}
+			Store.Commit();
 		}
 
 		public void DoUpdate()

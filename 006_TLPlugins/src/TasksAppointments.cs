@@ -35,7 +35,7 @@ namespace TLPlugins
             Debug.WriteLine("TasksAppointments plugins initializing.");
 
             this.Disposed += new EventHandler(TasksAppointments_Disposed);
-            this.MessageReceived += new ThrottleMessage(TasksAppointments_MessageReceived);
+            this.MessageReceived += new RowPlugin.ThrottleMessage(TasksAppointments_MessageReceived);
 
             // init CF Outlook session
             session = new OutlookSession();
@@ -68,6 +68,7 @@ namespace TLPlugins
 
             // load data
             LoadData();
+            Store.Commit();
         }
 
         void POOMHelper_OutlookItemChanged(PIMNotificationMessage notification, PIMItemType itemType, int itemOID, int databaseOID)
@@ -75,7 +76,7 @@ namespace TLPlugins
             // Only changes to the item kind this instance lists cause a reload. Other kinds are
             // ignored.
             if ((
-                itemType == PIMItemType.Appointment && action == Actions.Appointments
+                itemType == PIMItemType.Calendar && action == Actions.Appointments
                 ) || (
                 itemType == PIMItemType.Task && action == Actions.Tasks
                 )) 

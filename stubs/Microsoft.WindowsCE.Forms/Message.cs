@@ -10,5 +10,15 @@ namespace Microsoft.WindowsCE.Forms
         public IntPtr WParam;
         public IntPtr LParam;
         public IntPtr Result;
+
+        public static Message Create(IntPtr hWnd, int msg, IntPtr wparam, IntPtr lparam)
+        {
+            Message m = new Message();
+            m.HWnd = hWnd;
+            m.Msg = msg;
+            m.WParam = wparam;
+            m.LParam = lparam;
+            return m;
+        }
     }
 }

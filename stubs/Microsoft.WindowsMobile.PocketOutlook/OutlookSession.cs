@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.WindowsMobile.PocketOutlook.OutlookSession: a session on the PIM file,
-// read when the session opens.
+// which each of its folders reads when asked for.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,7 +9,13 @@ namespace Microsoft.WindowsMobile.PocketOutlook
 {
     public class OutlookSession : IDisposable
     {
-        private XmlDocument doc = PimDatabase.Load();
+        /// <summary>
+        /// The PIM file as it is now: each folder reads it when asked for.
+        /// </summary>
+        private XmlDocument doc
+        {
+            get { return PimDatabase.Load(); }
+        }
 
         public ContactFolder Contacts
         {
@@ -19,6 +25,11 @@ namespace Microsoft.WindowsMobile.PocketOutlook
         public AppointmentFolder Appointments
         {
             get { return new AppointmentFolder(doc); }
+        }
+
+        public TaskFolder Tasks
+        {
+            get { return new TaskFolder(doc); }
         }
 
         public void Dispose()

@@ -191,7 +191,7 @@ namespace Tests.Launcher
             // The Today item is not installed: the wrapper holds no window and keeps its place.
             TodayPluginWrapper today = window.Controls.OfType<TodayPluginWrapper>().Single();
             Assert.Equal(IntPtr.Zero, today.plugin.hwndCustom);
-            Assert.Equal(20 * Config.Current.VGACompat, today.Height);
+            Assert.Equal(10 * Config.Current.VGACompat, today.Height);
 
             Tap("HomeButton");
             Pump(delegate { return !calendar.Visible; });

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 using Microsoft.WindowsMobile.PocketOutlook;
-using OpenNETCF.Win32;
 using OpenNETCF.Interop.COM;
 
 namespace OpenNETCF.WindowsCE.POOM

@@ -75,12 +75,12 @@ namespace OpenNETCF.WindowsCE.POOM
 			
 			switch(m.Msg)
 			{
-				case (int) PIMNotificationMessage.Created:
-				case (int) PIMNotificationMessage.Modified:
-				case (int) PIMNotificationMessage.Deleted:	
-				case (int) PIMNotificationMessage.CreatedForRemoteProcess:
-				case (int) PIMNotificationMessage.ModifiedForRemoteProcess:
-				case (int) PIMNotificationMessage.DeletedForRemoteProcess:
+				case (int) PIMNotificationMessage.CreatedLocal:
+				case (int) PIMNotificationMessage.ChangedLocal:
+				case (int) PIMNotificationMessage.DeletedLocal:	
+				case (int) PIMNotificationMessage.CreatedRemote:
+				case (int) PIMNotificationMessage.ChangedRemote:
+				case (int) PIMNotificationMessage.DeletedRemote:
 					if(Changed !=null)
 					{
 						Changed((PIMNotificationMessage)m.Msg, type, m.WParam.ToInt32(), m.LParam.ToInt32());

@@ -1,7 +1,9 @@
+using OpenNETCF.WindowsCE.POOM;
+
 namespace ThrottleLibrary.Componentes.Grupos
 {
     /// <summary>
-    /// Tells when the contacts of the phone change.
+    /// Tells when the contacts of the phone change, as Pocket Outlook's notifications say.
     /// </summary>
     public class ContactsChange
     {
@@ -14,6 +16,14 @@ namespace ThrottleLibrary.Componentes.Grupos
         public static ContactsChange Instance
         {
             get { return instance; }
+        }
+
+        private ContactsChange()
+        {
+            POOMHelper.OutlookItemChanged += delegate(PIMNotificationMessage notification, PIMItemType itemType, int itemOID, int databaseOID)
+            {
+                if (itemType == PIMItemType.Contact) OnChanged();
+            };
         }
 
         internal void OnChanged()
