@@ -156,6 +156,8 @@ namespace Tests.Launcher
         {
             for (int i = 0; i < 30; i++)
                 File.WriteAllText(Path.Combine(Root, "My Documents/Doc" + i + ".txt"), "");
+            string pim = Path.Combine(Root, "Windows/pim.xml");
+            File.WriteAllText(pim, File.ReadAllText(pim).Replace("</pim>", "<appointment id=\"209\" start=\"" + DateTime.Today.AddHours(9).ToString("s") + "\" /></pim>"));
             Tap("PluginsButton");
             Pump(delegate { return TextOf("MoonText") != "Moon phase  of 28" && TextOf("RandomText") != ""; });
             Assert.Matches("^Moon phase ([0-9]|1[0-9]|2[0-7]) of 28$", TextOf("MoonText"));
@@ -174,6 +176,11 @@ namespace Tests.Launcher
             Pump(delegate { return calendar.Visible && calendar.Width == Screen.PrimaryScreen.Bounds.Width; });
             Assert.True(calendar.Visible);
             Assert.Equal(Find("Calendar").AbsolutePosition, calendar.Location);
+            // Its month knows today's appointment.
+            System.Collections.IList months = (System.Collections.IList)calendar.GetType().GetField("DateInfoStack").GetValue(calendar);
+            Func<bool> marked = delegate { return months.Count > 0 && ((System.Collections.IDictionary)months[0].GetType().GetProperty("Appointments").GetValue(months[0], null)).Contains(DateTime.Today.ToFileTimeUtc()); };
+            Pump(marked);
+            Assert.True(marked());
             Ui.Down(calendar, new Point(calendar.Width - 10, 60));
             for (int x = calendar.Width - 40; x > 0; x -= 40)
                 Ui.MoveTo(calendar, new Point(x, 60));
@@ -209,6 +216,19 @@ namespace Tests.Launcher
             Tap("ReloadFiles");
             Pump(delegate { return Find("Later") != null; });
             Assert.NotNull(Find("Later"));
+
+            // The contacts of the group's category, with their photos; a contact added to the PIM file joins them.
+            Assert.NotNull(Find("Ana Vale"));
+            Assert.NotNull(Find("Carla Vale"));
+            Assert.Null(Find("Bruno Lis"));
+            Bitmap shot = new Bitmap(window.Width, window.Height);
+            window.Cycle(new TLGraphics(Graphics.FromImage(shot)));
+            Point ana = Middle(Find("Ana Vale"));
+            Assert.Equal(Color.FromArgb(0xc0, 0x60, 0x40), shot.GetPixel(ana.X, ana.Y + 10));
+            string pim = Path.Combine(Root, "Windows/pim.xml");
+            File.WriteAllText(pim, File.ReadAllText(pim).Replace("</pim>", "<contact id=\"104\" firstname=\"Dora\" lastname=\"Vale\" categories=\"ThrottlePhotoDial,Family\" /></pim>"));
+            Pump(delegate { return Find("Dora Vale") != null; });
+            Assert.NotNull(Find("Dora Vale"));
 
             Registry.SetValue("HKEY_CURRENT_USER\\Software\\Microsoft\\Shell\\TaskSwitch", "0", Path.Combine(Root, "Windows/bubble.exe"));
             Pump(delegate { return Find("bubble") != null; });

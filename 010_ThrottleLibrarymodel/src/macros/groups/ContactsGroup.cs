@@ -240,8 +240,8 @@ namespace ThrottleLibrary.model.macros.groups
             if (items == null)
             {
                 // If the node has no items template, the default one is built with the group's own
-                // size.
-                items = GetXmlForContact(Width, Height, !evc);
+                // size, as theme units.
+                items = GetXmlForContact(Width / Util.Config.Current.VGACompat, Height / Util.Config.Current.VGACompat, !evc);
             }
             XmlNodeList xnlist = items.ChildNodes;
             XmlDocument xd = items.OwnerDocument;

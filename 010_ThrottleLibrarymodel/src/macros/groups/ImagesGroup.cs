@@ -38,7 +38,7 @@ namespace ThrottleLibrary.model.macros.groups {
 		}
 		
 		void LoadNext(FileSystemInfo fsi) {
-		   XmlElement sub = GetXML(fsi, Width, Height);
+		   XmlElement sub = GetXML(fsi, Width / Config.Current.VGACompat, Height / Config.Current.VGACompat);
             Picture pic = new Picture(sub, GlobalContainer);
             Derivates.Add(pic);
             Parent.Add(pic);
