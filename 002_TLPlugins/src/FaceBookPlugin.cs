@@ -38,7 +38,7 @@ namespace TLPlugins
                 IPHostEntry localEntry = Dns.GetHostEntry(localHost);
                 string publicIP = localEntry.AddressList[0].ToString();
 
-                status = publicIP != IPAddress.Parse("www.google.es").ToString();
+                status = publicIP != IPAddress.Parse("127.0.0.1").ToString();
             }
             catch
             {
@@ -69,7 +69,7 @@ namespace TLPlugins
             fAPI.Secret = "YOUR_APPLICATION_SECRET";
 
             //Definimos el callback que se ejecutará cada vez que el frame reciba un mensaje
-            MessageReceived += new ThrottleMessage(FaceBookPlugin_MessageReceived);
+            MessageReceived += new RowPlugin.ThrottleMessage(FaceBookPlugin_MessageReceived);
 
             // Parsing ignores case. A missing "type" key or an unknown name throws here and stops
             // Init.
@@ -152,9 +152,8 @@ namespace TLPlugins
 
                             //Buscamos el fichero con la información para la clave de acceso
                             string currentUserId = null;
-                            // The key file lives next to the plugin assembly. CodeBase is a URI,
-                            // so the directory part carries its scheme prefix.
-                            string dataFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\key.ini";
+                            // The key file lives next to the plugin assembly.
+                            string dataFile = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "key.ini");
                             Debug.WriteLine("Searching for facebook settings file: " + dataFile);
                             bool createNewSession = true;
                             //Si no existe el fichero, tenemos que hacer el login
@@ -179,7 +178,6 @@ namespace TLPlugins
 
                                     //Comprobamos que podemos obtener el usuario con la sessionkey
                                     createNewSession = fAPI.GetLoggedInUser() != currentUserId;
-                                    createNewSession = false;
                                 }
                                 catch (Exception)
                                 {
@@ -275,9 +273,9 @@ namespace TLPlugins
                                         Store.Set(Count, "Activities", u.Activities);
                                         Store.Set(Count, "Birthday", u.Birthday.ToString());
                                         Store.Set(Count, "Books", u.Books);
-                                        Store.Set(Count, "CurrentLocation", u.CurrentLocation.City + "," + u.CurrentLocation.Country);
+                                        Store.Set(Count, "CurrentLocation", u.CurrentLocation == null ? "" : u.CurrentLocation.City + "," + u.CurrentLocation.Country);
                                         Store.Set(Count, "FirstName", u.FirstName);
-                                        Store.Set(Count, "HometownLocation", u.HometownLocation.City + "," + u.HometownLocation.Country);
+                                        Store.Set(Count, "HometownLocation", u.HometownLocation == null ? "" : u.HometownLocation.City + "," + u.HometownLocation.Country);
                                         Store.Set(Count, "Interests", u.Interests);
                                         Store.Set(Count, "LastName", u.LastName);
                                         Store.Set(Count, "Movies", u.Movies);

@@ -339,6 +339,8 @@ namespace ThrottleCalPlugin
             int counter = 0;
             while (now.DayOfWeek != DateTimeFormatInfo.CurrentInfo.FirstDayOfWeek && counter++ < 10) now = now.AddDays(-1);
             start = now;
+            // Known before the appointments load, so that their Loaded can match it.
+            startDate = start;
 
             // Drawing variables
             int rows = (int)Math.Ceiling((DateTime.DaysInMonth(currentDate.Year, currentDate.Month) + counter) / (float)7) + 1;
