@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ThrottleLauncher.PluginFrameWork;
-using ThrottleLauncher.PluginFrameWork.DataTemplates;
-using ThrottleLauncher.PluginFrameWork.DataValues;
 using System.IO;
 using System.Windows.Forms;
 using System.Threading;
@@ -30,7 +28,7 @@ namespace TLStocks
 		
 		static Stocks()
 		{
-			String path = Path.GetDirectoryName( Assembly.GetExecutingAssembly().GetName().CodeBase );
+			String path = Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location );
 			dataPath = path + "\\data.xml";
 			configPath = path + "\\config.xml";
 

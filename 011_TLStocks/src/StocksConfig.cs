@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using ThrottleControls.Controls;
-using ThrottleControls.DataTemplates;
 using ThrottleControls;
 using ThrottleControls.Dialog;
 

@@ -36,7 +36,7 @@ namespace TLStocks
 			{
 				try
 				{
-					String serverrequest = "http://quote.yahoo.com/d/quotes.csv?f=sl1d1t1c1ohgvj1pp2wern&d=t&s=";
+					String serverrequest = Config.QuotesUrl;
 					String tmp2 = "";
 					foreach( string s in quotes )
 					{

@@ -46,7 +46,7 @@ namespace TLWeather
 
 		static AccuWeather()
 		{
-			string path=Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string path=Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
 			dataPath=path+"\\data.xml";
 			configPath=path+"\\config.xml";
@@ -231,14 +231,14 @@ namespace TLWeather
 
 		public Source getSource(string location)
 		{
-			// The location string picks the source. A leading '#' picks MiriNixWeather, a string
+			// The location string picks the source. A leading '#' picks ConFlippersWeather, a string
 			// without '|' picks Google (an empty string included), and anything else picks
 			// AccuWeather.
 			Source.Type type=Source.Type.AccuWeather;
 
 			if (location.Length>0 && location[0]=='#')
 			{
-				type=Source.Type.MiriNixWeather;
+				type=Source.Type.ConFlippersWeather;
 			}
 			else if (location.IndexOf('|')<0)
 			{
@@ -257,7 +257,7 @@ namespace TLWeather
 					locations=new List<Location>();
 					
 					// One IP lookup per refresh serves every "auto" entry.
-					string found=GeoLocator.getLocation();
+					string found=GeoLocator.getLocation(config.GeoLocationUrl);
 
 					bool success=false;
 
@@ -270,7 +270,7 @@ namespace TLWeather
 							actual=found;
 						}
 
-						Location result=getSource(actual).GetWeather(actual,config,out success);
+						Location result=getSource(actual).GetWeather(actual,config,ref success);
 
 						// A failed fetch stops the loop. The results gathered so far are then
 						// replaced from the saved file when one exists.

@@ -8,14 +8,18 @@ using System.Globalization;
 namespace TLWeather
 {
 	/// <summary>
-	/// Settings in config.xml: the update interval in minutes, the units, and a ';'-separated city
-	/// list.
+	/// Settings in config.xml: the update interval in minutes, the units, a ';'-separated city
+	/// list and the addresses of the weather and geolocation services.
 	/// </summary>
 	public class Config
 	{
 		public List<string>	Locations=new List<string>();
 		public int			UpdateTime=30;
 		public string		Units="c";
+		public string		AccuWeatherUrl="http://htc.accuweather.com/widget/htc/forecast-data_v3.asp?ac=YOUR_ACCESS_CODE&locCode=";
+		public string		ConFlippersUrl="http://htcweather.conflippersweather.com/weathertranslate.php?ac=YOUR_ACCESS_CODE&version=1&device=innovation&locCode=";
+		public string		GoogleUrl="http://weatherdoll.com/xml_proxy.php?weather=";
+		public string		GeoLocationUrl="http://ipinfodb.com/ip_query.php?timezone=false";
 
 		public static NumberFormatInfo NumberFormatInfo;
 
@@ -23,7 +27,7 @@ namespace TLWeather
 		{
 			get
 			{
-				string path=Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+				string path=Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 				path+="\\config.xml";
 				return path;
 			}
@@ -66,6 +70,12 @@ namespace TLWeather
 
 				Locations=new List<string>();
 				Locations.AddRange(locations.Split(';'));
+
+				// The service addresses keep their defaults when the file names none.
+				if (root.Attributes["accuweatherurl"]!=null) AccuWeatherUrl=root.Attributes["accuweatherurl"].InnerText;
+				if (root.Attributes["conflippersurl"]!=null) ConFlippersUrl=root.Attributes["conflippersurl"].InnerText;
+				if (root.Attributes["googleurl"]!=null) GoogleUrl=root.Attributes["googleurl"].InnerText;
+				if (root.Attributes["geolocationurl"]!=null) GeoLocationUrl=root.Attributes["geolocationurl"].InnerText;
 			}
 			else
 			{
@@ -96,6 +106,10 @@ namespace TLWeather
 
 			root.SetAttribute("locations",s);
 			root.SetAttribute("units",Units);
+			root.SetAttribute("accuweatherurl",AccuWeatherUrl);
+			root.SetAttribute("conflippersurl",ConFlippersUrl);
+			root.SetAttribute("googleurl",GoogleUrl);
+			root.SetAttribute("geolocationurl",GeoLocationUrl);
 
 			doc.AppendChild(root);
 			doc.Save(ConfigPath);

@@ -11,9 +11,7 @@ namespace TLWeather
     /// </summary>
     class GeoLocator
     {
-        private static string url= "http://ipinfodb.com/ip_query.php?timezone=false";
-
-        public static string getLocation()
+        public static string getLocation(string url)
         {
             XmlDocument xml=new XmlDocument();
             // With no resolver, the response cannot pull in external DTDs or entities.

@@ -10,7 +10,7 @@ namespace TLWeather.sources {
         public AccuWeatherSource(Config config)
             : base(config) {
             // The location code is appended directly to this URL.
-            Url = @"http://htc.accuweather.com/widget/htc/forecast-data_v3.asp?ac=YOUR_ACCESS_CODE&locCode=";
+            Url = config.AccuWeatherUrl;
             InitMaps(config);
         }
 

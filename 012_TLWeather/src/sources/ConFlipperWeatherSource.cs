@@ -7,7 +7,7 @@ namespace TLWeather.sources {
 
         public ConFlipperWeatherSource(Config config)
             : base(config) {
-            Url = @"http://htcweather.conflippersweather.com/weathertranslate.php?ac=YOUR_ACCESS_CODE&version=1&device=innovation&locCode=";
+            Url = config.ConFlippersUrl;
         }
 
         public override Location GetWeather(string location, Config config, ref bool conection) {

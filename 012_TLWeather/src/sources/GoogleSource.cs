@@ -87,7 +87,7 @@ namespace TLWeather.sources {
             try {
                 // Spaces are removed from the location. "%26hl%3d" is a percent-encoded "&hl=", so
                 // the language travels inside the weather parameter.
-                string url = "http://weatherdoll.com/xml_proxy.php?weather=" + location.Replace(" ", "") + "%26hl%3d" + hl;
+                string url = config.GoogleUrl + location.Replace(" ", "") + "%26hl%3d" + hl;
                 WebRequest request = WebRequest.Create(url);
                 WebResponse response = request.GetResponse();
                 System.IO.Stream receiveStream = response.GetResponseStream();
