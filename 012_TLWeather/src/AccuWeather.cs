@@ -113,6 +113,7 @@ namespace TLWeather
 
 		private void AccuWeather_Disposed(object sender, EventArgs e)
 		{
+			updated -= new EventHandler(updateRaised);
 			DelListener();
 		}
 
