@@ -71,6 +71,8 @@ namespace ThrottleLibrary.model.macros.plugins
 
         private void Publish(Dictionary<int, Dictionary<string, string>> before, Dictionary<int, Dictionary<string, string>> now)
         {
+            // A plugin left running after its window closed publishes nothing.
+            if (window != null && window.IsDisposed) return;
             int count = 0;
             foreach (KeyValuePair<int, Dictionary<string, string>> r in before)
                 foreach (string key in r.Value.Keys)
