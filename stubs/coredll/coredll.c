@@ -4,6 +4,7 @@
  * graphics, a font handle is the GpFont* that Font.ToHfont() returns under Mono, and DrawText
  * with DT_CALCRECT measures with GdipMeasureString. The device's folders lie under the folder
  * named by TL_DEVICE_ROOT. This machine has no other windows: messages reach nobody. */
+#define _GNU_SOURCE
 #include <stdlib.h>
 #include <stdio.h>
 #include <string.h>
@@ -172,14 +173,23 @@ int GetDeviceUniqueID(const unsigned char *appData, unsigned int cbAppData, unsi
 }
 
 /* A library "name.dll" is looked up as the name itself, name.so and libname.so. */
+/* As on the phone, the program's own folder (where this library lies) is searched first. */
 void *LoadLibrary(const char *name)
 {
     char buf[512];
-    void *lib = dlopen(name, RTLD_NOW);
+    void *lib = NULL;
     size_t n = strlen(name);
+    Dl_info self;
 
     if (n > 4 && strcmp(name + n - 4, ".dll") == 0)
         n -= 4;
+    if (dladdr((void *)LoadLibrary, &self) && strrchr(self.dli_fname, '/')) {
+        int dir = (int)(strrchr(self.dli_fname, '/') - self.dli_fname);
+        snprintf(buf, sizeof(buf), "%.*s/%.*s.so", dir, self.dli_fname, (int)n, name);
+        lib = dlopen(buf, RTLD_NOW);
+    }
+    if (lib == NULL)
+        lib = dlopen(name, RTLD_NOW);
     if (lib == NULL) {
         snprintf(buf, sizeof(buf), "%.*s.so", (int)n, name);
         lib = dlopen(buf, RTLD_NOW);

@@ -107,16 +107,23 @@ namespace Tests.Configuration
         }
 
         [Fact]
-        public void HardwareAccelerationStaysOffWithoutTheDriver()
+        public void HardwareAccelerationTurnsOnWithTheDriver()
         {
             using (ThrottleConfigNew d = Start())
             {
                 Panel(d, "General settings");
                 TLCheckBox hw = Check(d, "Hardware acceleration");
-                Ui.Tap(d, hw.Controls[1]);
-                Assert.Equal("False", hw.Value);
-                Assert.False(GlobalSettings.UseDirectDraw);
-                Assert.NotNull(Ui.Find<TLLabel>(d.MainPanel, l => l.Text.StartsWith("No OpenGL ES driver")));
+                try
+                {
+                    Ui.Tap(d, hw.Controls[1]);
+                    Assert.Equal("True", hw.Value);
+                    Assert.True(GlobalSettings.UseDirectDraw);
+                    Assert.Null(Ui.Find<TLLabel>(d.MainPanel, l => l.Text.StartsWith("No OpenGL ES driver")));
+                }
+                finally
+                {
+                    GlobalSettings.UseDirectDraw = false;
+                }
             }
         }
 

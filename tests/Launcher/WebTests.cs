@@ -153,20 +153,29 @@ namespace Tests.Launcher
         [Fact]
         public void WeatherForEachKindOfLocationAndAnUnknownOne()
         {
-            Pump(delegate { return Value("Forecast.0.curCity").ToUpper() == "MADRID"; });
-            Assert.Equal("Sunny", Value("Forecast.1.curCondition"));
+            Expect("Forecast.1.curCondition", "Sunny");
+            Assert.Equal("MADRID", Value("Forecast.0.curCity").ToUpper());
             Assert.Equal("12", Value("Forecast.1.curTemp"));
             Assert.Equal("Tue", Value("Forecast.3.Day"));
             Send("Forecast:NextCity()");
-            Assert.Equal("Rain", Value("Forecast.1.curCondition"));
+            Expect("Forecast.1.curCondition", "Rain");
             Send("Forecast:NextCity()");
-            Assert.Equal("VIGO", Value("Forecast.0.curCity").ToUpper());
+            Expect("Forecast.0.curCity", "VIGO");
             Send("Forecast:NextCity()");
-            Assert.Equal("Sunny", Value("Forecast.1.curCondition"));
+            Expect("Forecast.1.curCondition", "Sunny");
             Send("Forecast:NextCity()");
-            Assert.Equal("", Value("Forecast.1.curCondition"));
+            Expect("Forecast.1.curCondition", "");
             Send("Forecast:PrevCity()");
-            Assert.Equal("Sunny", Value("Forecast.1.curCondition"));
+            Expect("Forecast.1.curCondition", "Sunny");
+        }
+
+        /// <summary>
+        /// Waits for a value the plugin publishes from its own threads too.
+        /// </summary>
+        static void Expect(string name, string value)
+        {
+            Pump(delegate { return Value(name).ToUpper() == value.ToUpper(); });
+            Assert.Equal(value.ToUpper(), Value(name).ToUpper());
         }
 
         [Fact]

@@ -187,7 +187,8 @@ namespace ThrottleLibrary.util
             if (backGraphics != null) backGraphics.Dispose();
             if (backBuffer != null) backBuffer.Dispose();
             backBuffer = new Bitmap(Width, Height);
-            backGraphics = new TLGraphics(Graphics.FromImage(backBuffer));
+            // With hardware acceleration the window paints through the hardware renderer.
+            backGraphics = GlobalSettings.UseDirectDraw ? new OGLGraphics(Graphics.FromImage(backBuffer)) : new TLGraphics(Graphics.FromImage(backBuffer));
             background = null;
             root.Resize(Width, Height);
             MakeBackground();
