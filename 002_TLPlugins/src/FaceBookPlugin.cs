@@ -146,6 +146,8 @@ namespace TLPlugins
 
                         //Comprobamos que no hemos hecho ya login
                         string loggedInUser = fAPI.SessionKey != null ? fAPI.GetLoggedInUser() : null;
+                        // The session is shared: one load at a time signs in and writes key.ini.
+                        lock (fAPI)
                         if (string.IsNullOrEmpty(loggedInUser) || loggedInUser != fAPI.UserId)
                         {
                             Debug.WriteLine("Starting Facebook connection");
