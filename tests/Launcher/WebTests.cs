@@ -55,6 +55,12 @@ namespace Tests.Launcher
             File.WriteAllText(Path.Combine(Plugins, "TLStocks/config.xml"), config.Replace("</config>", "<stock symbol=\"BAD$\" name=\"BAD$\" ammount=\"1\" price=\"0\" /></config>"));
             config = File.ReadAllText(Path.Combine(Plugins, "TLWeather/config.xml"));
             File.WriteAllText(Path.Combine(Plugins, "TLWeather/config.xml"), config.Replace(";auto\"", ";auto;Nowhere, Land\""));
+            // Weather sources keep the addresses they were made with; a theme loaded earlier in this
+            // run may have made them from other settings, so they are made again, as after the
+            // plugin's own settings dialog.
+            foreach (System.Reflection.Assembly loaded in AppDomain.CurrentDomain.GetAssemblies())
+                if (loaded.GetName().Name == "TLWeather")
+                    loaded.GetType("TLWeather.Source").GetMethod("Clear").Invoke(null, null);
             string theme = Path.Combine(Root, "Web");
             Directory.CreateDirectory(theme);
             File.WriteAllText(Path.Combine(theme, "config.xml"), "<theme><configuration name=\"Web\"><page name=\"P\">"
