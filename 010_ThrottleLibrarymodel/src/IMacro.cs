@@ -133,10 +133,6 @@ namespace ThrottleLibrary.model
 				}
 				catch (Exception) { }
 			}
-			// Width or height left at 0 when the attribute is missing or fails to parse.
-			Resize(width, height);
-
-
 			if (Node.Attributes["anchor"] != null)
 			{
 				try
@@ -156,6 +152,9 @@ namespace ThrottleLibrary.model
 					Debug.WriteLine(ex.ToString(), "Error getting anchor");
 				}
 			}
+			// Width or height left at 0 when the attribute is missing or fails to parse. Sized after
+			// the anchor is set, so that a right, bottom or centre anchor places it by its size.
+			Resize(width, height);
 
 			if (Node.Attributes["dock"] != null)
 			{

@@ -82,6 +82,10 @@ namespace Tests.Launcher
             window.Cycle(new TLGraphics(Graphics.FromImage(shot)));
             Point calc = Middle(Find("Calc"));
             Assert.NotEqual(Color.Black.ToArgb(), shot.GetPixel(calc.X, calc.Y - 10).ToArgb());
+            // The dock, sized by the theme and anchored right and centred, lies at the window's right edge.
+            IMacro dock = Find("Dock");
+            Assert.InRange(dock.AbsolutePosition.X + dock.Width, window.Width - 1, window.Width + 1);
+            Assert.Equal((window.Height - dock.Height) / 2, dock.AbsolutePosition.Y);
             Tap("Calc");
             Pump(delegate { return Started().Contains("calc.exe"); });
             Assert.Contains("calc.exe", Started());

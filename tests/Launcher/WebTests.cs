@@ -207,7 +207,7 @@ namespace Tests.Launcher
             Ui.Answer("winter market", 0);
             Send("WebSearch:Search()");
             string log = Path.Combine(Root, "Windows/started.log");
-            Pump(delegate { return File.Exists(log); });
+            Pump(delegate { return File.Exists(log) && File.ReadAllText(log).Contains("iexplore.exe"); });
             Assert.Contains("iexplore.exe http://127.0.0.1:" + Port + "/search?q=winter%20market", File.ReadAllText(log));
         }
     }
