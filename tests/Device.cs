@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using ThrottleLibrary.Util;
 
 namespace Tests
 {
@@ -25,6 +28,26 @@ namespace Tests
             Root = Path.Combine(Path.GetTempPath(), "tl-device-" + Guid.NewGuid().ToString("N"));
             Copy(new DirectoryInfo(Path.Combine(Repo, "stubs/device")), Root);
             Environment.SetEnvironmentVariable("TL_DEVICE_ROOT", Root);
+        }
+
+        /// <summary>
+        /// A runtime value, as a theme's text shows it.
+        /// </summary>
+        protected static string Value(string name)
+        {
+            return ("#$" + name + "#").ReplaceSpecial();
+        }
+
+        /// <summary>
+        /// Runs the window's messages until done holds or the time passes.
+        /// </summary>
+        protected static void Pump(Func<bool> done, int ms = 3000)
+        {
+            for (int t = 0; t < ms && !done(); t += 20)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
         }
 
         static void Copy(DirectoryInfo from, string to)

@@ -33,20 +33,6 @@ namespace Tests.Launcher
             form.Dispose();
         }
 
-        static string Value(string name)
-        {
-            return ("#$" + name + "#").ReplaceSpecial();
-        }
-
-        static void Pump(Func<bool> done)
-        {
-            for (int t = 0; t < 3000 && !done(); t += 20)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
         [Fact]
         public void EachTypeShowsItsRows()
         {

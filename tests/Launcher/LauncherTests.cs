@@ -34,7 +34,7 @@ namespace Tests.Launcher
             form.Dispose();
         }
 
-        static void Pump(Func<bool> done, int ms = 3000)
+        new static void Pump(Func<bool> done, int ms = 3000)
         {
             for (int t = 0; t < ms && !done(); t += 20)
             {

@@ -62,20 +62,11 @@ namespace Tests.Launcher
             return ((ThrottleLibrary.model.inst.Text)((IContainer)IMacro.FindObject("T")).Items[1]).Value;
         }
 
-        static void Pump(Func<bool> done)
-        {
-            for (int t = 0; t < 2000 && !done(); t += 20)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
         static void OnWorker(ThreadStart job)
         {
             Thread worker = new Thread(job);
             worker.Start();
-            Pump(delegate { return !worker.IsAlive; });
+            Pump(delegate { return !worker.IsAlive; }, 2000);
         }
 
         [Fact]
@@ -92,13 +83,13 @@ namespace Tests.Launcher
         {
             Store store = Probe.Last.Store;
             OnWorker(delegate { store.Set(1, "Name", "b"); });
-            Pump(delegate { return false; });
+            Pump(delegate { return false; }, 2000);
             Assert.Equal("a||1", Text());
             OnWorker(delegate { store.Commit(); });
-            Pump(delegate { return Text() == "a|b|2"; });
+            Pump(delegate { return Text() == "a|b|2"; }, 2000);
             Assert.Equal("a|b|2", Text());
             OnWorker(delegate { store.Clear(); store.Set(0, "Name", null); store.Commit(); });
-            Pump(delegate { return Text() == "||1"; });
+            Pump(delegate { return Text() == "||1"; }, 2000);
             Assert.Equal("||1", Text());
         }
 
@@ -112,7 +103,7 @@ namespace Tests.Launcher
                 unknown = new Action(":Plugin", "Nobody:Hello()").Run(null);
                 notAPlugin = new Action(":Plugin", "T:Hello()").Run(null);
             });
-            Pump(delegate { return Probe.Last.Messages.Count > 0; });
+            Pump(delegate { return Probe.Last.Messages.Count > 0; }, 2000);
             Assert.True(sent);
             Assert.False(unknown);
             Assert.False(notAPlugin);

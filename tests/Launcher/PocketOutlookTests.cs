@@ -46,20 +46,6 @@ namespace Tests.Launcher
 
         string Pim { get { return Path.Combine(Root, "Windows/pim.xml"); } }
 
-        static string Value(string name)
-        {
-            return ("#$" + name + "#").ReplaceSpecial();
-        }
-
-        static void Pump(Func<bool> done)
-        {
-            for (int t = 0; t < 3000 && !done(); t += 20)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
         /// <summary>
         /// The row of the month view that shows the day.
         /// </summary>

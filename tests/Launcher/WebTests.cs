@@ -79,20 +79,6 @@ namespace Tests.Launcher
             form.Dispose();
         }
 
-        static string Value(string name)
-        {
-            return ("#$" + name + "#").ReplaceSpecial();
-        }
-
-        static void Pump(Func<bool> done)
-        {
-            for (int t = 0; t < 5000 && !done(); t += 20)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
         static void Send(string message)
         {
             Assert.True(new Action(":Plugin", message).Run(null));
@@ -107,19 +93,19 @@ namespace Tests.Launcher
         [Fact]
         public void NewsRowsShowAndRefresh()
         {
-            Pump(delegate { return Value("News.0.title") == "Winter market opens"; });
+            Pump(delegate { return Value("News.0.title") == "Winter market opens"; }, 5000);
             Assert.Equal("Winter market opens", Value("News.0.title"));
             Assert.Equal("2", Value("News.Count"));
             ChangeData("<title>Winter market opens</title>", "<title>Winter market closes</title>");
             Send("News:Refresh");
-            Pump(delegate { return Value("News.0.title") == "Winter market closes"; });
+            Pump(delegate { return Value("News.0.title") == "Winter market closes"; }, 5000);
             Assert.Equal("Winter market closes", Value("News.0.title"));
         }
 
         [Fact]
         public void StockRowsTotalsAndUpdate()
         {
-            Pump(delegate { return Value("Quotes.Count") == "4" && Value("Quotes.1.value") == "28.50"; });
+            Pump(delegate { return Value("Quotes.Count") == "4" && Value("Quotes.1.value") == "28.50"; }, 5000);
             // 10 MSFT bought at 25 now at 28.50, 5 ACME bought at 13 now at 12; the malformed symbol counts nothing.
             Assert.Equal("30", Value("Quotes.0.earned"));
             Assert.Equal("1.2", Value("Quotes.0.earnedtoday"));
@@ -129,7 +115,7 @@ namespace Tests.Launcher
             Assert.Equal("0.00", Value("Quotes.3.value"));
             ChangeData("\"price\": 28.50", "\"price\": 29.50");
             Send("Quotes:Update()");
-            Pump(delegate { return Value("Quotes.1.value") == "29.50"; });
+            Pump(delegate { return Value("Quotes.1.value") == "29.50"; }, 5000);
             Assert.Equal("40", Value("Quotes.0.earned"));
         }
 
@@ -152,7 +138,7 @@ namespace Tests.Launcher
             Assert.Contains("update=\"60\"", config);
             Assert.Contains("symbol=\"GLOBX\" name=\"Globex Corporation\" ammount=\"1\" price=\"54.25\"", config);
             Assert.DoesNotContain("ACME", config);
-            Pump(delegate { return Value("Quotes.3.name") == "GLOBX"; });
+            Pump(delegate { return Value("Quotes.3.name") == "GLOBX"; }, 5000);
             Assert.Equal("GLOBX", Value("Quotes.3.name"));
         }
 
@@ -180,7 +166,7 @@ namespace Tests.Launcher
         /// </summary>
         static void Expect(string name, string value)
         {
-            Pump(delegate { return Value(name).ToUpper() == value.ToUpper(); });
+            Pump(delegate { return Value(name).ToUpper() == value.ToUpper(); }, 5000);
             Assert.Equal(value.ToUpper(), Value(name).ToUpper());
         }
 
@@ -207,7 +193,7 @@ namespace Tests.Launcher
             Ui.Answer("winter market", 0);
             Send("WebSearch:Search()");
             string log = Path.Combine(Root, "Windows/started.log");
-            Pump(delegate { return File.Exists(log) && File.ReadAllText(log).Contains("iexplore.exe"); });
+            Pump(delegate { return File.Exists(log) && File.ReadAllText(log).Contains("iexplore.exe"); }, 5000);
             Assert.Contains("iexplore.exe http://127.0.0.1:" + Port + "/search?q=winter%20market", File.ReadAllText(log));
         }
     }
