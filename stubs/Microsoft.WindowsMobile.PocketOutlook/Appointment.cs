@@ -57,13 +57,7 @@ namespace Microsoft.WindowsMobile.PocketOutlook
 
         public AppointmentCollection Items
         {
-            get
-            {
-                AppointmentCollection items = new AppointmentCollection();
-                foreach (XmlElement e in doc.DocumentElement.SelectNodes("appointment"))
-                    items.Add(new Appointment(e));
-                return items;
-            }
+            get { return PimDatabase.Items<AppointmentCollection, Appointment>(doc, "appointment", e => new Appointment(e)); }
         }
     }
 
@@ -74,11 +68,7 @@ namespace Microsoft.WindowsMobile.PocketOutlook
         /// </summary>
         public AppointmentCollection Restrict(string restriction)
         {
-            AppointmentCollection items = new AppointmentCollection();
-            foreach (Appointment a in this)
-                if (Restriction.Matches(a, restriction))
-                    items.Add(a);
-            return items;
+            return Restriction.Filter<AppointmentCollection, Appointment>(this, restriction);
         }
     }
 }

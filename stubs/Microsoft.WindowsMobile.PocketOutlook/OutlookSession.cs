@@ -48,13 +48,7 @@ namespace Microsoft.WindowsMobile.PocketOutlook
 
         public ContactCollection Items
         {
-            get
-            {
-                ContactCollection items = new ContactCollection();
-                foreach (XmlElement e in doc.DocumentElement.SelectNodes("contact"))
-                    items.Add(new Contact(e));
-                return items;
-            }
+            get { return PimDatabase.Items<ContactCollection, Contact>(doc, "contact", e => new Contact(e)); }
         }
     }
 

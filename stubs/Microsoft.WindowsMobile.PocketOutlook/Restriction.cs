@@ -2,6 +2,7 @@
 // = <> < <= > >=, joined by AND and OR (AND binding tighter). A value is a number, True/False or a
 // quoted text; a date is read in the current culture, as the phone reads it.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -11,6 +12,18 @@ namespace Microsoft.WindowsMobile.PocketOutlook
     internal static class Restriction
     {
         private static readonly Regex condition = new Regex("^\\s*\\[(\\w+)\\]\\s*(<>|<=|>=|=|<|>)\\s*(\"[^\"]*\"|\\S+)\\s*$");
+
+        /// <summary>
+        /// The items that meet the restriction, in their order.
+        /// </summary>
+        public static C Filter<C, T>(C items, string restriction) where C : List<T>, new()
+        {
+            C met = new C();
+            foreach (T item in items)
+                if (Matches(item, restriction))
+                    met.Add(item);
+            return met;
+        }
 
         public static bool Matches(object item, string restriction)
         {

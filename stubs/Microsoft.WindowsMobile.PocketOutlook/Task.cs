@@ -54,13 +54,7 @@ namespace Microsoft.WindowsMobile.PocketOutlook
 
         public TaskCollection Items
         {
-            get
-            {
-                TaskCollection items = new TaskCollection();
-                foreach (XmlElement e in doc.DocumentElement.SelectNodes("task"))
-                    items.Add(new Task(e));
-                return items;
-            }
+            get { return PimDatabase.Items<TaskCollection, Task>(doc, "task", e => new Task(e)); }
         }
     }
 
@@ -71,11 +65,7 @@ namespace Microsoft.WindowsMobile.PocketOutlook
         /// </summary>
         public TaskCollection Restrict(string restriction)
         {
-            TaskCollection items = new TaskCollection();
-            foreach (Task t in this)
-                if (Restriction.Matches(t, restriction))
-                    items.Add(t);
-            return items;
+            return Restriction.Filter<TaskCollection, Task>(this, restriction);
         }
     }
 }
