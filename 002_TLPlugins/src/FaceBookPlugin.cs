@@ -148,6 +148,7 @@ namespace TLPlugins
                         string loggedInUser = fAPI.SessionKey != null ? fAPI.GetLoggedInUser() : null;
                         // The session is shared: one load at a time signs in and writes key.ini.
                         lock (fAPI)
+                        {
                         if (string.IsNullOrEmpty(loggedInUser) || loggedInUser != fAPI.UserId)
                         {
                             Debug.WriteLine("Starting Facebook connection");
@@ -217,6 +218,7 @@ namespace TLPlugins
                                     }
                                 }
                             }
+                        }
                         }
 
                         // Each case writes rows starting at index 0, one per item. Row count

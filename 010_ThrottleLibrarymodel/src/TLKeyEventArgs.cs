@@ -15,6 +15,5 @@ namespace ThrottleLibrary.model
         }
 
         public Keys KeyData { get { return keyData; } }
-        public Keys KeyCode { get { return keyData & Keys.KeyCode; } }
     }
 }

@@ -182,7 +182,7 @@ namespace Tests.Model
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
             Solid(20, 10, Color.Green).Save(file, ImageFormat.Png);
             ThrottleImage a = ImageFactory.GetInstance(file);
-            ThrottleImage b = ImageFactory.GetInstance(file.ToUpper() == file ? file : file);
+            ThrottleImage b = ImageFactory.GetInstance(file);
             Assert.Same(a, b);
             ThrottleImage small = ImageFactory.GetSizedInstanceFrom(a, 4, 2);
             Assert.Equal(new Size(4, 2), new Size(small.Width, small.Height));

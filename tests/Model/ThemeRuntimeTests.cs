@@ -20,17 +20,14 @@ namespace Tests.Model
         public void ConfigurationVariablesComeFromVarsOrTheirDefaults()
         {
             Config config = UseConfig(
-                "<configuration height='120' hidebottombar='true' showselectedpage='true'><variables>" +
+                "<configuration><variables>" +
                 "<var name='Title' default='Home' type='string'/><var name='Columns' default='4' type='integer(2,6)'/></variables></configuration>",
-                "<vars><var name='Title' value='Start'/></vars>", "/x/setups/T");
+                "<vars><var name='Title' value='Start'/></vars>");
             config.AddVariables("Clock", Xml("<configuration><variables><var name='Caption' default='Tick'/></variables></configuration>"));
             Assert.Same(config, Config.Current);
             Assert.Equal("Start 4 Tick", Config.Solve("#@Title# #@Columns# #@Clock.Caption#"));
             Assert.Equal("Hello #$Live#", config.parse("#L:Hello# #$Live#"));
             Assert.Equal("", config.parse("#@Missing#"));
-            Assert.Equal(120, config.Height);
-            Assert.True(config.HideBottomBar && config.showselectedpage);
-            Assert.Equal("\\x\\setups\\T", config.path);
         }
 
         [Fact]

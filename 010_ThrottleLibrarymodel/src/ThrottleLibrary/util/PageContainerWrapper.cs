@@ -97,11 +97,6 @@ namespace ThrottleLibrary.util
         public IContainer TopLayer { get { return topLayer; } }
 
         /// <summary>
-        /// The theme's pages, in their order.
-        /// </summary>
-        public List<model.macros.Page> Pages { get { return pages; } }
-
-        /// <summary>
         /// The background as drawn behind the pages, the size of the window.
         /// </summary>
         public Image Background

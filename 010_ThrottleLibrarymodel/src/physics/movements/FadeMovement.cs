@@ -1,5 +1,3 @@
-using System;
-
 namespace ThrottleLibrary.model.physics.movements
 {
     /// <summary>
@@ -19,28 +17,11 @@ namespace ThrottleLibrary.model.physics.movements
         {
             initTransparency = container.Transparency;
             base.Start();
-            Timer.AddTimer(new EventHandler(Tick));
         }
 
-        public override void Stop()
+        protected override void Step(double p)
         {
-            Timer.RemoveTimer(new EventHandler(Tick));
-            base.Stop();
-        }
-
-        private void Tick(object sender, EventArgs e)
-        {
-            double p = Time <= 0 ? 1 : (Environment.TickCount - InitTicks) / (double)Time;
-            Action_Before_Tick();
-            if (p >= 1)
-            {
-                container.Transparency = (byte)TargetTransparency;
-                Action_After_Tick();
-                Stop();
-                return;
-            }
             container.Transparency = (byte)(initTransparency + (TargetTransparency - initTransparency) * p);
-            Action_After_Tick();
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace ThrottleLibrary.model.physics.movements
 {
     /// <summary>
@@ -12,32 +10,10 @@ namespace ThrottleLibrary.model.physics.movements
         {
         }
 
-        public override void Start()
+        protected override void Step(double p)
         {
-            base.Start();
-            Timer.AddTimer(new EventHandler(Tick));
-        }
-
-        public override void Stop()
-        {
-            Timer.RemoveTimer(new EventHandler(Tick));
-            base.Stop();
-        }
-
-        private void Tick(object sender, EventArgs e)
-        {
-            double p = Time <= 0 ? 1 : (Environment.TickCount - InitTicks) / (double)Time;
-            Action_Before_Tick();
-            if (p >= 1)
-            {
-                MovingObject.Move(TargetX, TargetY);
-                Action_After_Tick();
-                Stop();
-                return;
-            }
             double f = 1 - (1 - p) * (1 - p);
             MovingObject.Move(InitX + (int)((TargetX - InitX) * f), InitY + (int)((TargetY - InitY) * f));
-            Action_After_Tick();
         }
     }
 }

@@ -53,8 +53,8 @@ namespace ThrottleLibrary.model.physics.movements
         }
 
         /// <summary>
-        /// Duration of the movement, 210 by default; subclasses decide how it relates to the tick
-        /// count taken in Start.
+        /// Duration of the movement in milliseconds from the tick count taken in Start, 210 by
+        /// default.
         /// </summary>
         private int time = 210;
         public int Time
@@ -82,14 +82,30 @@ namespace ThrottleLibrary.model.physics.movements
             // computed as a difference, not compared absolutely.
             this.InitTicks = Environment.TickCount;
             if (Started != null) Started(this);
+            Timer.AddTimer(new EventHandler(Tick));
         }
 
         /// <summary>
-        /// Only raises Stoped; it does not reset targets or the start snapshot.
+        /// Leaves the timer and raises Stoped; it does not reset targets or the start snapshot.
         /// </summary>
         public virtual void Stop()
         {
+            Timer.RemoveTimer(new EventHandler(Tick));
             if (Stoped != null) Stoped(this);
+        }
+
+        /// <summary>
+        /// Puts the object where it is at p (0 to 1) of Time.
+        /// </summary>
+        protected abstract void Step(double p);
+
+        private void Tick(object sender, EventArgs e)
+        {
+            double p = Time <= 0 ? 1 : (Environment.TickCount - InitTicks) / (double)Time;
+            Action_Before_Tick();
+            Step(Math.Min(p, 1));
+            Action_After_Tick();
+            if (p >= 1) Stop();
         }
 
         /// <summary>
