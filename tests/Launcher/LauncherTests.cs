@@ -234,9 +234,20 @@ namespace Tests.Launcher
             Pump(delegate { return Find("Dora Vale") != null; });
             Assert.NotNull(Find("Dora Vale"));
 
-            Registry.SetValue("HKEY_CURRENT_USER\\Software\\Microsoft\\Shell\\TaskSwitch", "0", Path.Combine(Root, "Windows/bubble.exe"));
-            Pump(delegate { return Find("bubble") != null; });
-            Assert.NotNull(Find("bubble"));
+            // The current user's values are the machine's (under $HOME): the one written is taken back.
+            RegistryKey tasks = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Shell\\TaskSwitch");
+            object before = tasks.GetValue("0");
+            tasks.SetValue("0", Path.Combine(Root, "Windows/bubble.exe"));
+            try
+            {
+                Pump(delegate { return Find("bubble") != null; });
+                Assert.NotNull(Find("bubble"));
+            }
+            finally
+            {
+                if (before == null) tasks.DeleteValue("0"); else tasks.SetValue("0", before);
+                tasks.Close();
+            }
         }
     }
 }
