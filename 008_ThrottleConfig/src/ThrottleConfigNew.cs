@@ -235,13 +235,11 @@ namespace ThrottleConfig {
                     String folder_name = tm.Value;
                     control.Name = tm.Value;
                     // Name receives the full theme path and Value only its last folder, so
-                    // "\Themes\Blue" shows "Blue". Without a backslash only Name changes.
+                    // "\Themes\Blue" shows "Blue"; no theme (the chosen one was deleted) shows nothing.
                     int i_slash = folder_name.LastIndexOf("\\") + 1;
-                    if (i_slash > 0) {
-                        folder_name = folder_name.Substring(i_slash, (folder_name.Length - i_slash));
-                        control.Value = folder_name;
-                        Debug.WriteLine("Setting name to: " + folder_name);
-                    }
+                    folder_name = folder_name.Substring(i_slash, (folder_name.Length - i_slash));
+                    control.Value = folder_name;
+                    Debug.WriteLine("Setting name to: " + folder_name);
                 } else {
                     Debug.WriteLine("Theme selection canceled");
                 }

@@ -33,12 +33,9 @@ namespace ThrottleControls {
                     DropUp.Dispose();
 
                 DropUp = new System.Drawing.Bitmap(DropDown.Width, DropDown.Height);
-                Graphics graphicsUp = System.Drawing.Graphics.FromImage(DropUp);
-                graphicsUp.DrawImage(DropDown,
-                    new Rectangle(0, 0, DropDown.Width, DropDown.Height),
-                    new Rectangle(0, DropDown.Height - 1, DropDown.Height, -DropDown.Height),
-                    GraphicsUnit.Pixel);
-                graphicsUp.Dispose();
+                for (int y = 0; y < DropDown.Height; y++)
+                    for (int x = 0; x < DropDown.Width; x++)
+                        DropUp.SetPixel(x, DropDown.Height - 1 - y, DropDown.GetPixel(x, y));
             }
         }
         private static Bitmap ScaleImage(Bitmap bm, float scale) {

@@ -138,14 +138,23 @@ static unsigned CreateSurface(DirectDraw *dd, DDSURFACEDESC *d, Surface **out, v
     s->width = d->dwWidth;
     s->height = d->dwHeight;
     if (d->dwCaps & DDSCAPS_PRIMARYSURFACE) {
-        /* The primary surface is the window's area. */
-        XWindowAttributes a;
+        /* The primary surface is the window's client area: the part of the window that its parent
+         * shows (Mono's window of a form is the size of the whole form, its parent that of the
+         * client area). */
+        XWindowAttributes a, p;
+        Window root, parent, *children = NULL;
+        unsigned n;
         s->primary = 1;
         s->hwnd = dd->hwnd;
         s->width = s->height = 1;
         if ((display != NULL || (display = XOpenDisplay(NULL)) != NULL) && XGetWindowAttributes(display, dd->hwnd, &a)) {
             s->width = a.width;
             s->height = a.height;
+            if (XQueryTree(display, dd->hwnd, &root, &parent, &children, &n) && XGetWindowAttributes(display, parent, &p)) {
+                if (p.width - a.x < s->width) s->width = p.width - a.x;
+                if (p.height - a.y < s->height) s->height = p.height - a.y;
+            }
+            if (children != NULL) XFree(children);
         }
     }
     if (s->width <= 0 || s->height <= 0) { free(s); return E_NOTIMPL; }

@@ -186,9 +186,13 @@ namespace Tests.Configuration
         {
             using (WidgetManager wm = Ui.Show(new WidgetManager("", Path.Combine(Root, "Program Files/ThrottleLauncher/setups/Example"))))
             {
+                Ui.Tap(wm, Ui.Find<TLCheckBox>(wm.MainPanel, c => c.Text == "Notes").Controls[1]);
                 Ui.WhenModal<AppChooser>(delegate(AppChooser chooser)
                 {
-                    Ui.Tap(chooser, Ui.Find<TLCheckBox>(chooser.MainPanel, c => c.Text == "Calculator").Controls[1]);
+                    TLControl box = Ui.Find<TLCheckBox>(chooser.MainPanel, c => c.Text == "Calculator").Controls[1];
+                    // The chooser fits the screen, tick boxes included.
+                    Assert.InRange(chooser.PointToScreen(Ui.Center(chooser, box)).X, 0, Screen.PrimaryScreen.Bounds.Width - 1);
+                    Ui.Tap(chooser, box);
                     chooser.Menu.MenuItems[0].PerformClick();
                 });
                 Ui.Tap(wm, Ui.Find<TLAdvancedInput>(wm.MainPanel, a => a.Value == "Add Application"));
@@ -199,6 +203,8 @@ namespace Tests.Configuration
                 Assert.EndsWith("Calculator.lnk", icon.GetAttribute("exec"));
                 Assert.Equal("#@ShortCut_Calculator.Title#", icon.GetAttribute("name"));
                 Assert.NotNull(Ui.Find<TLCheckBox>(wm.MainPanel, c => c.Text == "ShortCut_Calculator"));
+                // The tick made before the list reloaded stays.
+                Assert.Equal("True", Ui.Find<TLCheckBox>(wm.MainPanel, c => c.Text == "Notes").Value);
                 Directory.Delete(dir, true);
             }
         }

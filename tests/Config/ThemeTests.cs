@@ -57,6 +57,17 @@ namespace Tests.Configuration
                 Assert.Equal(Path.Combine(Themes, "Example"), field.Name.Replace('\\', '/'));
                 Assert.Equal("200", Ui.Find<TLNumber>(d.MainPanel, n => true).Value);
                 Assert.Equal("True", Ui.Find<TLCheckBox>(d.MainPanel, c => c.Text == "Hide bottom bar").Value);
+
+                // The chosen theme deleted in the chooser: no theme is chosen.
+                Ui.WhenModal<ThemeManager>(delegate(ThemeManager tm)
+                {
+                    OpenThemes(tm);
+                    Ui.Answer(DialogResult.Yes);
+                    Ui.Tap(tm, Buttons(Row(tm, "Example")).Controls[2]);
+                    tm.Menu.MenuItems[0].PerformClick();
+                });
+                Ui.Tap(d, field);
+                Assert.Equal("", field.Value);
             }
         }
 

@@ -50,6 +50,7 @@ namespace Tests.DirectDraw
                 using (Surface surface = graphics.CreateSurfaceFromImage(picture))
                 {
                     Assert.Equal(10, surface.Width);
+                    Assert.Equal(form.ClientSize, new Size(graphics.ScreenSurface.Width, graphics.ScreenSurface.Height));
                     tagRECT dest = new Rectangle(0, 0, 40, 40), src = new Rectangle(0, 0, 10, 10);
                     graphics.ScreenSurface.Draw(ref dest, surface, ref src, BltFlags.DDBLT_WAITNOTBUSY);
                     graphics.Flip();

@@ -65,7 +65,7 @@ namespace ThrottleLibrary {
 			this.AutoScaleDimensions=new System.Drawing.SizeF(96F,96F);
 			this.AutoScaleMode=System.Windows.Forms.AutoScaleMode.Dpi;
 			this.AutoScroll=true;
-			this.ClientSize=new System.Drawing.Size(638,455);
+			this.ClientSize=new System.Drawing.Size(240,268);
 			this.Menu=this.mainMenu1;
 			this.MinimizeBox=false;
 			this.Name="AppChooser";

@@ -332,7 +332,8 @@ namespace ThrottleLibrary.Conf{
                     try { xmldoc.Save(WidgetsPath + "\\" + widgetName + "\\widget.xml"); }
                     catch (Exception ex) { System.Diagnostics.Debug.WriteLine("Error creating widget for " + widgetName + ": " + ex); } 
                 }
-                // Reloads the whole panel so the new widgets show up.
+                // Reloads the whole panel so the new widgets show up, keeping the ticks made so far.
+                UpdateValue();
                 WidgetManager_Load(null, null);
             }
             ac.Dispose();
@@ -382,6 +383,7 @@ namespace ThrottleLibrary.Conf{
                     // No try here, unlike the app shortcut; a failed save throws out of the click
                     // handler.
                     xmldoc.Save(WidgetsPath + "\\Contact-" + name + "\\widget.xml");
+                    UpdateValue();
                     WidgetManager_Load(null, null);
                 }
             }
