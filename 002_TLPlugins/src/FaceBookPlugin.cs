@@ -223,6 +223,7 @@ namespace TLPlugins
 
                         // Each case writes rows starting at index 0, one per item. Row count
                         // follows the item count, and an empty list writes no rows.
+                        Store.Clear();
                         switch (action)
                         {
                             case Actions.EventInvites:

@@ -223,8 +223,9 @@ namespace ThrottleCalPlugin
 
         void ThrottleCalPlugin_MouseMove(object sender, MouseEventArgs e)
         {
-            // Only one month or year change is allowed per press. MouseDown resets this flag.
-            if (dragged) return;
+            // Only one month or year change is allowed per press, and only with the button down.
+            // MouseDown resets this flag.
+            if (dragged || e.Button == MouseButtons.None) return;
 
             if ((Math.Abs(e.X - mousedown.X) > 12) || (Math.Abs(e.Y - mousedown.Y) > 12)) // lift mouse down
             {

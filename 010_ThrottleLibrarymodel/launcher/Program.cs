@@ -13,14 +13,14 @@ namespace ThrottleLauncher
         const string KEY = "HKEY_LOCAL_MACHINE\\Software\\ThrottleLauncher\\";
 
         /// <summary>
-        /// Shows the standalone theme (MainAppSetup, or the first theme installed) over the
-        /// background (MainAppBackground), full screen.
+        /// Shows the standalone theme (MainAppSetup, or the first theme installed when that names no
+        /// theme folder) over the background (MainAppBackground), full screen.
         /// </summary>
         [STAThread]
         static void Main()
         {
             string theme = RegHelper.readKey(KEY + "MainAppSetup").ToString();
-            if (theme.Length == 0)
+            if (!Directory.Exists(theme))
             {
                 string[] themes = Directory.GetDirectories(PlatformAPIs.GetFolderPath(PlatformAPIs.CSIDL_PROGRAM_FILES) + "\\ThrottleLauncher\\setups");
                 Array.Sort(themes);

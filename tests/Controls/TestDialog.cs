@@ -20,14 +20,14 @@ namespace Tests
             return form;
         }
 
-        static void Mouse(Control f, string handler, Point p, int clicks)
+        static void Mouse(Control f, string handler, Point p, int clicks, MouseButtons button = MouseButtons.Left)
         {
             typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(f, new object[] { new MouseEventArgs(MouseButtons.Left, clicks, p.X, p.Y, 0) });
+                .Invoke(f, new object[] { new MouseEventArgs(button, clicks, p.X, p.Y, 0) });
         }
 
         public static void Down(Control f, Point p) { Mouse(f, "OnMouseDown", p, 1); }
-        public static void MoveTo(Control f, Point p) { Mouse(f, "OnMouseMove", p, 0); }
+        public static void MoveTo(Control f, Point p, MouseButtons button = MouseButtons.Left) { Mouse(f, "OnMouseMove", p, 0, button); }
         public static void Up(Control f, Point p) { Mouse(f, "OnMouseUp", p, 1); }
         public static void Tap(Control f, Point p) { Down(f, p); Up(f, p); }
 

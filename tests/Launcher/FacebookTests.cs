@@ -58,12 +58,16 @@ namespace Tests.Launcher
             Assert.Equal("", Value("Friends.1.CurrentLocation"));
             Assert.Equal("Bruno Lis", Value("Friends.1.Name"));
             string account = Path.Combine(Root, "facebook.xml");
-            File.WriteAllText(account, File.ReadAllText(account).Replace("city=\"Madrid\"", "city=\"Lisbon\"").Replace("unreadmessages=\"3\"", "unreadmessages=\"7\""));
+            File.WriteAllText(account, File.ReadAllText(account).Replace("city=\"Madrid\"", "city=\"Lisbon\"").Replace("unreadmessages=\"3\"", "unreadmessages=\"7\"").Replace("<groupinvite>Cyclists of the city</groupinvite>", ""));
             Assert.True(new Action(":Plugin", "Friends:Refresh").Run(null));
             Assert.True(new Action(":Plugin", "Info:Refresh").Run(null));
-            Pump(delegate { return Value("Friends.0.CurrentLocation") == "Lisbon,Spain" && Value("Info.0.UnreadMessageCount") == "7"; });
+            Assert.True(new Action(":Plugin", "GroupInvites:Refresh").Run(null));
+            Pump(delegate { return Value("Friends.0.CurrentLocation") == "Lisbon,Spain" && Value("Info.0.UnreadMessageCount") == "7" && Value("GroupInvites.Count") == "1"; });
             Assert.Equal("Lisbon,Spain", Value("Friends.0.CurrentLocation"));
             Assert.Equal("7", Value("Info.0.UnreadMessageCount"));
+            // A shorter list shows only its rows.
+            Assert.Equal("1", Value("GroupInvites.Count"));
+            Assert.Equal("", Value("GroupInvites.1.Text"));
         }
     }
 }

@@ -95,6 +95,48 @@ namespace Tests.Launcher
         }
 
         [Fact]
+        public void AChosenThemeThatIsGoneStartsTheFirstInstalledOne()
+        {
+            Registry.SetValue(KEY.TrimEnd('\\'), "MainAppSetup", Path.Combine(Root, "Program Files/ThrottleLauncher/setups/Gone"));
+            string shown = null;
+            System.Windows.Forms.Timer close = new System.Windows.Forms.Timer();
+            close.Interval = 100;
+            close.Tick += delegate
+            {
+                close.Stop();
+                shown = Config.Current.path;
+                Application.OpenForms.Cast<Form>().Last(f => f != form).Close();
+            };
+            close.Start();
+            try
+            {
+                typeof(ThrottleLauncher.Program).GetMethod("Main", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+            }
+            finally
+            {
+                close.Dispose();
+                Registry.SetValue(KEY.TrimEnd('\\'), "MainAppSetup", "");
+            }
+            Assert.Equal(Path.Combine(Root, "Program Files/ThrottleLauncher/setups/Example"), shown.Replace('\\', '/'));
+        }
+
+        [Fact]
+        public void TheDockStartsTheIconItShows()
+        {
+            IMacro dock = Find("Dock");
+            ThrottleLibrary.model.inst.Image shown = (ThrottleLibrary.model.inst.Image)window.TopLayer.Items[1];
+            Point p = dock.AbsolutePosition;
+            Ui.Down(window, new Point(p.X + 2, p.Y + dock.Height / 2));
+            Point end = new Point(p.X + dock.Width * 3 / 4, p.Y + dock.Height / 2);
+            Ui.MoveTo(window, end);
+            ThrottleLibrary.Util.Images.ThrottleImage picture = shown.Picture;
+            Ui.Up(window, end);
+            Pump(delegate { return Started() != ""; });
+            string started = Started().Split(' ')[0];
+            Assert.Same(((ThrottleLibrary.model.macros.Icono)Find(started == "calc.exe" ? "DockCalc" : started == "notes.exe" ? "DockNotes" : "DockBubble")).GetBigIcon(), picture);
+        }
+
+        [Fact]
         public void PageButtonsSwitchPagesAndShowTheCurrentOne()
         {
             Assert.Equal(States.Selected, Find("HomeButton").Status);
@@ -185,6 +227,8 @@ namespace Tests.Launcher
             Func<bool> marked = delegate { return months.Count > 0 && ((System.Collections.IDictionary)months[0].GetType().GetProperty("Appointments").GetValue(months[0], null)).Contains(DateTime.Today.ToFileTimeUtc()); };
             Pump(marked);
             Assert.True(marked());
+            // The pointer moved over it without a press leaves the month.
+            Ui.MoveTo(calendar, new Point(calendar.Width - 10, 60), MouseButtons.None);
             Ui.Down(calendar, new Point(calendar.Width - 10, 60));
             for (int x = calendar.Width - 40; x > 0; x -= 40)
                 Ui.MoveTo(calendar, new Point(x, 60));

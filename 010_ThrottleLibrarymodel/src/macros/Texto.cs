@@ -140,7 +140,7 @@ namespace ThrottleLibrary.model.macros
                 // running assembly.
                 if (!textimages.StartsWith("\\"))
                 {
-                    string executingpath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+                    string executingpath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                     textimages = executingpath + "\\" + textimages;
                 }
 

@@ -22,6 +22,20 @@ namespace ThrottleLibrary.model.macros
             : base(Load(name), GlobalContainer)
         {
             widgetName = name;
+            Resized += new TLResizedEventHandler(Widget_Resized);
+        }
+
+        /// <summary>
+        /// On an axis where it may not widen or heighten the group's container, the widget keeps
+        /// within the container, and what lies beyond is cut off.
+        /// </summary>
+        private void Widget_Resized(RootObject sender, TLResizedEventArgs args)
+        {
+            if (Parent == null) return;
+            int w = resizeX || Right <= Parent.Width ? Width : Math.Max(0, Parent.Width - X);
+            int h = resizeY || Bottom <= Parent.Height ? Height : Math.Max(0, Parent.Height - Y);
+            Clip |= w != Width || h != Height;
+            Resize(w, h);
         }
 
         /// <summary>

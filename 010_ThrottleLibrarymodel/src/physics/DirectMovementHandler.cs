@@ -235,7 +235,6 @@ namespace ThrottleLibrary.model.physics {
         }
 
 		private void Widget_MouseMove( RootObject sender, TLMouseEventArgs args ) {
-			MouseIn(args.Point);
 			//move the scrolled panel along the mouse, ensuring bounds:
 			int TargetX=movingObject.X;
 			int TargetY=movingObject.Y;
@@ -251,6 +250,8 @@ namespace ThrottleLibrary.model.physics {
             }
             EnsureBounds(ref TargetX, ref TargetY);
 			movingObject.Move(TargetX,TargetY);
+			// The item shown is the one under the finger once the strip has moved, as on release.
+			MouseIn(args.Point);
 			args.Handled=true;
 		}
 		private void Widget_MouseUp( RootObject sender, TLMouseEventArgs args ) {

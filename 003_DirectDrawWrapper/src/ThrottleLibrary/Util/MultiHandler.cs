@@ -9,7 +9,10 @@ namespace ThrottleLibrary.Util
     /// </summary>
     public static class MultiHandler
     {
-        private static Dictionary<string, string> texts = new Dictionary<string, string>();
+        private static Dictionary<string, string> texts = new Dictionary<string, string>()
+        {
+            { "_ContactActions", "Actions" }
+        };
 
         public static string Get(string key)
         {
