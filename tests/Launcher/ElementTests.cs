@@ -12,7 +12,7 @@ namespace Tests.Launcher
 {
     /// <summary>
     /// Theme elements in the launcher, on a theme of the test's own: bitmap-font text, a widget
-    /// group and a contacts group with actions.
+    /// group, a contacts group with actions and a row narrower than what it holds.
     /// </summary>
     public class ElementTests : DeviceTest, IDisposable
     {
@@ -32,11 +32,13 @@ namespace Tests.Launcher
             string theme = Path.Combine(Root, "Program Files/ThrottleLauncher/setups/Example");
             Directory.CreateDirectory(Path.Combine(theme, "Widgets/Wide"));
             File.WriteAllText(Path.Combine(theme, "Widgets/Wide/widget.xml"), "<panel name=\"Wide\"><text name=\"WideText\" text=\"wide\" width=\"300\" height=\"16\" /></panel>");
-            File.WriteAllText(Path.Combine(theme, "config.xml"), "<theme><configuration name=\"Elements\"><page name=\"P\" layout=\"Cols\" cols=\"1\">"
+            File.WriteAllText(Path.Combine(theme, "config.xml"), "<theme><configuration name=\"Elements\"><skin textcolor=\"255,255,0\" /><page name=\"P\" layout=\"Cols\" cols=\"1\">"
                 + "<text name=\"Glyphs\" text=\"7\" textimages=\"" + Path.GetFileName(font) + "\\#$char#.png\" width=\"40\" height=\"20\" />"
                 + "<panel name=\"Group\"><text name=\"Narrow\" text=\"n\" width=\"100\" height=\"16\" /><widgets name=\"Wide\" containerresizex=\"false\" /></panel>"
                 + "<row name=\"Contacts\" dock=\"width\" scrollingmode=\"Kinetic\" height=\"60\" layout=\"Rows\" rows=\"1\">"
                 + "<contacts name=\"FamilyGroup\" categoryfilter=\"Family\" showcategories=\"true\" width=\"48\" height=\"48\"><icon name=\"Call\" path=\".\\icon.png\" width=\"24\" height=\"24\" /></contacts>"
+                + "</row><row name=\"Strip\" scrollingmode=\"Kinetic\" width=\"40\" height=\"20\" layout=\"Rows\" rows=\"1\">"
+                + "<text name=\"Sevens\" text=\"7777777777\" textimages=\"" + Path.GetFileName(font) + "\\#$char#.png\" width=\"100\" height=\"20\" />"
                 + "</row></page></configuration></theme>");
             form = ThrottleLauncher.Program.Open(theme, "");
             form.Show();
@@ -50,11 +52,17 @@ namespace Tests.Launcher
             Directory.Delete(font, true);
         }
 
-        [Fact]
-        public void BitmapFontGlyphsComeFromThePathBesideTheProgram()
+        Bitmap Shot()
         {
             Bitmap shot = new Bitmap(window.Width, window.Height);
             window.Cycle(new TLGraphics(Graphics.FromImage(shot)));
+            return shot;
+        }
+
+        [Fact]
+        public void BitmapFontGlyphsComeFromThePathBesideTheProgram()
+        {
+            Bitmap shot = Shot();
             Point p = IMacro.FindObject("Glyphs").AbsolutePosition;
             Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(p.X + 4, p.Y + 4).ToArgb());
         }
@@ -73,6 +81,30 @@ namespace Tests.Launcher
             Assert.IsType<Separator>(IMacro.FindObject("Actions"));
             Assert.Null(IMacro.FindObject("_ContactActions"));
             Assert.NotNull(IMacro.FindObject("Call"));
+            // The caption, drawn turned in the row, is in the skin's yellow over the black behind
+            // it: no white box and no other colour at the letters' edges.
+            Bitmap shot = Shot();
+            RootObject actions = ((Separator)IMacro.FindObject("Actions")).MySeparator;
+            Point p = actions.AbsolutePosition;
+            int yellow = 0;
+            for (int x = p.X + 2; x < p.X + actions.Width; x++)
+                for (int y = p.Y; y < p.Y + actions.Height; y++)
+                {
+                    Color c = shot.GetPixel(x, y);
+                    Assert.True(c.B == 0 && c.R == c.G, c + " at " + x + "," + y);
+                    if (c.R == 255) yellow++;
+                }
+            Assert.NotEqual(0, yellow);
+        }
+
+        [Fact]
+        public void ARowDrawsNothingOutsideItsBox()
+        {
+            IMacro strip = IMacro.FindObject("Strip");
+            Point p = strip.AbsolutePosition;
+            Bitmap shot = Shot();
+            Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(p.X + 4, p.Y + 4).ToArgb());
+            Assert.NotEqual(Color.Red.ToArgb(), shot.GetPixel(p.X + strip.Width + 4, p.Y + 4).ToArgb());
         }
     }
 }

@@ -29,7 +29,7 @@ namespace ThrottleControls.Dialog {
             // 
             // menuItem2
             // 
-            this.menuItem2.Text = "Cancle";
+            this.menuItem2.Text = "Cancel";
             this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
             // 
             // OrderListDialog

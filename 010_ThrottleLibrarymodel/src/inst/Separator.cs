@@ -120,12 +120,10 @@ namespace ThrottleLibrary.model.inst
                             {
                                 freeResources();
 
-                                bm = new Bitmap((int)sf.Width, (int)sf.Height, PixelFormat.Format24bppRgb);
+                                bm = new Bitmap((int)sf.Width, (int)sf.Height, PixelFormat.Format32bppArgb);
                                 Graphics g = Graphics.FromImage(bm);
-                                Rectangle r = new Rectangle(0, 0, bm.Width, bm.Height);
-                                // The background is filled with magenta because that colour is
-                                // keyed out as transparent when the bitmap is drawn in Paint.
-                                g.FillRectangle(new SolidBrush(Color.Magenta), r);
+                                // The background is left transparent, not filled with a colour
+                                // to key out: this runtime smooths the letters' edges into it.
 
                                 g.DrawString(Name, TextFont, TextColor, 0, 0);
 

@@ -34,11 +34,12 @@ namespace ThrottleLibrary.Util
         public Bitmap Bitmap { get { return bitmap; } }
 
         /// <summary>
-        /// Draws the buffer at (x, y) of the destination, its pixels weighted by alpha/255.
+        /// Draws the buffer at (x, y) of the destination, within its clip, its pixels weighted by
+        /// alpha/255.
         /// </summary>
         public void Paint(IntPtr destHdc, int x, int y, byte alpha)
         {
-            using (Graphics dest = Graphics.FromHdc(destHdc))
+            using (Graphics dest = TLGraphics.FromHdc(destHdc))
             using (ImageAttributes ia = new ImageAttributes())
             {
                 ColorMatrix cm = new ColorMatrix();

@@ -67,16 +67,37 @@ namespace ThrottleLibrary.Util
             }
         }
 
+        /// <summary>
+        /// The clip in force where each device context given out was taken: what is drawn through
+        /// one keeps to it, as on the device.
+        /// </summary>
+        private static Dictionary<IntPtr, Region> hdcClips = new Dictionary<IntPtr, Region>();
+
         public IntPtr GetHdc()
         {
+            Region clip = g.Clip;
             hdc = g.GetHdc();
+            lock (hdcClips) hdcClips[hdc] = clip;
             return hdc;
         }
 
         public void ReleaseHdc()
         {
+            lock (hdcClips) hdcClips.Remove(hdc);
             g.ReleaseHdc(hdc);
             hdc = IntPtr.Zero;
+        }
+
+        /// <summary>
+        /// A graphics drawing through a device context, within the clip where it was taken.
+        /// </summary>
+        public static Graphics FromHdc(IntPtr hdc)
+        {
+            Graphics dest = Graphics.FromHdc(hdc);
+            Region clip;
+            lock (hdcClips)
+                if (hdcClips.TryGetValue(hdc, out clip)) dest.Clip = clip;
+            return dest;
         }
 
         public SizeF MeasureString(string text, Font font)
