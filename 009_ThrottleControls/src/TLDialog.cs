@@ -223,12 +223,16 @@ namespace ThrottleControls
                         r2.X = this.ClientSize.Width - r2.Width;
                         r2.Height = this.ClientSize.Height;
                         r2.Y = 0;
-                        gr.FillRectangle(new SolidBrush(Color.DarkGray), r2);
+                        SolidBrush bar = new SolidBrush(Color.DarkGray);
+                        gr.FillRectangle(bar, r2);
+                        bar.Dispose();
                         // Thumb height and position scale by the visible fraction. A client height
                         // of 300 with a panel of 600 gives a 150-pixel thumb.
                         r2.Height = r2.Height * this.ClientSize.Height / MainPanel.Height;
                         r2.Y = -MainPanel.Y * this.ClientSize.Height / MainPanel.Height;
-                        gr.FillRectangle(new SolidBrush(Color.LightGray), r2);
+                        SolidBrush thumb = new SolidBrush(Color.LightGray);
+                        gr.FillRectangle(thumb, r2);
+                        thumb.Dispose();
                     }
                     gr.Dispose();
                     // Without the reset, a partial repaint would copy only the invalidated region

@@ -153,6 +153,11 @@ namespace Tests.Controls
                 Ui.Tap(d, header);
                 Assert.False(check.Visible);
                 Assert.Equal(closed, panel.Height);
+                // Below the label, only the button itself is pressed.
+                TLControl button = panel.Controls[0];
+                Assert.True(button.Bottom - 1 >= panel.Controls[1].Bottom);
+                Ui.Tap(d, new Point(header.X, d.MainPanel.Y + panel.Y + button.Bottom - 1));
+                Assert.True(check.Visible);
             }
         }
 

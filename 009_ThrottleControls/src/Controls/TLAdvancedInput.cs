@@ -18,7 +18,10 @@ namespace ThrottleControls.Controls
             StringFormat sf = new StringFormat();
             sf.Alignment = StringAlignment.Center;
             sf.LineAlignment = StringAlignment.Center;
-            g.DrawString(Value, Font,new SolidBrush( ForeColor), new RectangleF(X+offset.X, Y+offset.Y, Width, Height), sf);
+            SolidBrush brush = new SolidBrush(ForeColor);
+            g.DrawString(Value, Font,brush, new RectangleF(X+offset.X, Y+offset.Y, Width, Height), sf);
+            brush.Dispose();
+            sf.Dispose();
         }
     }
 }

@@ -90,10 +90,13 @@ namespace ThrottleControls.Controls
             System.Drawing.StringFormat alignleft = new System.Drawing.StringFormat();
             alignleft.Alignment = System.Drawing.StringAlignment.Center;
             alignleft.LineAlignment = System.Drawing.StringAlignment.Center;
+            System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(ForeColor);
             g.DrawString(getTextForValue(Value), Font,
-                new System.Drawing.SolidBrush(ForeColor),
+                brush,
                 new System.Drawing.RectangleF(X + offset.X, Y + offset.Y, Width, RS.EmptyButton.Height),
                 alignleft);
+            brush.Dispose();
+            alignleft.Dispose();
             
             // Children are painted only while open, so closed lists cost no child drawing.
             if (ShowChild)

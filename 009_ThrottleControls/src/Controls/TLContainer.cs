@@ -118,6 +118,7 @@ namespace ThrottleControls.Controls
         {
             foreach (TLControl tlc in Controls)
                 tlc.Dispose();
+            base.Dispose();
         }
     }
 }

@@ -34,8 +34,9 @@ namespace ThrottleControls.Controls {
         }
 
         void TLDropDownPanel_Clicked(object sender, System.Windows.Forms.MouseEventArgs e) {
-            // A click within the header's height toggles as well.
-            if (e.Y < this.Y + RS.DropDown.Height)
+            // A click within the header's height toggles as well, unless the button was pressed
+            // and toggles itself.
+            if (e.Y < this.Y + RS.DropDown.Height && !button.MouseIsDown)
                 button_Clicked(sender, e);
         }
         public override void Paint(System.Drawing.Graphics g, System.Drawing.Point offset) {

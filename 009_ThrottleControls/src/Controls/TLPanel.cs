@@ -53,8 +53,10 @@ namespace ThrottleControls.Controls {
                         System.Drawing.GraphicsUnit.Pixel);
                     // A white backing behind each child. base.Paint runs afterwards, so the
                     // children draw on top.
-                    g.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.White),
+                    var white = new System.Drawing.SolidBrush(System.Drawing.Color.White);
+                    g.FillRectangle(white,
                         new System.Drawing.Rectangle(pt.X, pt.Y + ctrl.Top, this.Width, ctrl.Height));
+                    white.Dispose();
                 }
             }
 
@@ -70,7 +72,7 @@ namespace ThrottleControls.Controls {
             this.Compact();
         }
 
-        public void Compact() {
+        public override void Compact() {
             if (flagCompat) return;
             this.flagCompat = true;
             int y = this.PaddingY;

@@ -11,8 +11,10 @@ namespace ThrottleControls.Controls
         /// </summary>
         public override void Paint(System.Drawing.Graphics g, System.Drawing.Point offset)
         {
-            g.DrawLine(new System.Drawing.Pen(System.Drawing.Color.LightGray),
+            System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.LightGray);
+            g.DrawLine(pen,
                 offset.X + X, Y + offset.Y, offset.X + Width + X, Y + offset.Y);
+            pen.Dispose();
         }
     }
 }

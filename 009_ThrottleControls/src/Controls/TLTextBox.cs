@@ -49,10 +49,13 @@ namespace ThrottleControls.Controls
             alignleft.LineAlignment = System.Drawing.StringAlignment.Center;
             // Text is inset by half the frame image width on each side so it stays clear of the
             // rounded ends.
+            System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(ForeColor);
             g.DrawString(Value, Font,
-                new System.Drawing.SolidBrush(ForeColor),
+                brush,
                 new System.Drawing.RectangleF(X + offset.X + RS.TextBox.Width / 2, Y + offset.Y, Width - RS.TextBox.Width, Height),
                 alignleft);
+            brush.Dispose();
+            alignleft.Dispose();
         }
     }
 }

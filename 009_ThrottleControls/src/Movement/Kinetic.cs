@@ -355,7 +355,7 @@ namespace ThrottleControls.Movement
         #region IDisposable Members
 
         /// <summary>
-        /// Unhooks all handlers added in the constructor; the timer itself is not disposed here.
+        /// Unhooks all handlers added in the constructor and stops and disposes the timer.
         /// </summary>
         public void Dispose()
         {
@@ -370,6 +370,8 @@ namespace ThrottleControls.Movement
             MovingObject.MouseMoveEvent -= new System.Windows.Forms.MouseEventHandler(MovingObject_MouseMove);
 
             timer.Tick -= new EventHandler(timer_Tick);
+            timer.Enabled = false;
+            timer.Dispose();
         }
 
         #endregion

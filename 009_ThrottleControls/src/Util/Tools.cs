@@ -62,7 +62,7 @@ namespace ThrottleControls.Util {
                 // wraps lines at the given width.
                 int flags = DT_CALCRECT | DT_WORDBREAK;
                 if (textboxControl)
-                    flags = DT_EDITCONTROL;
+                    flags |= DT_EDITCONTROL;
                 DrawText(hdc, text, text.Length, ref r, flags);
                 return new Size(r.Right - r.Left, r.Bottom - r.Top + (textboxControl ? 2 * 3 : 0));
             }
