@@ -142,7 +142,7 @@ namespace ThrottleLibrary.model
             cachedRegion.Intersect(externalClip); //...... do not need to be recalculated
             externalClip.Translate(tlpea.OffSet.X+X, tlpea.OffSet.Y+Y);
 
-            if (!Cache.g.ClipContains(cachedRegion)) return;
+            if (!Cache.g.ClipContains(cachedRegion)) { cachedRegion.Dispose(); return; }
             cachedRegion.MakeEmpty();
 
             // Rotated or smaller-than-screen containers are painted whole in one pass. Larger ones

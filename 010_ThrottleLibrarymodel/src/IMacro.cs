@@ -324,14 +324,14 @@ namespace ThrottleLibrary.model
 						// The start point and drag distance must exceed 30 pixels scaled by
 						// VGACompat; each direction is tested independently, so a diagonal drag
 						// can raise two swipes.
-						if (-mouseDown.X + args.Point.X > 30 * Config.Current.VGACompat)
+						if (mouseDown.X - args.Point.X > 30 * Config.Current.VGACompat)
 						{
 							args.Handled = Events.RaiseEvent(Event.EventNames.OnSwipeLeft, this);
 						}
 					}
 					if (Events.ContainsEvent(Event.EventNames.OnSwipeRight))
 					{
-						if (mouseDown.X - args.Point.X > 30 * Config.Current.VGACompat)
+						if (-mouseDown.X + args.Point.X > 30 * Config.Current.VGACompat)
 						{
 							args.Handled = Events.RaiseEvent(Event.EventNames.OnSwipeRight, this);
 						}

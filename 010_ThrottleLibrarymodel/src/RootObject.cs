@@ -747,6 +747,9 @@ namespace ThrottleLibrary.model
         {
             if (Parent != null)
             {
+                // Earlier subscriptions go first, so each handler is registered once.
+                Parent.Resized -= new TLResizedEventHandler(Parent_Resized);
+                this.Resized -= new TLResizedEventHandler(RootObject_Resized);
                 bool unregister = true;
                 if (Dock != Dock.None)
                 {

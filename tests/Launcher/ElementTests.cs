@@ -33,7 +33,7 @@ namespace Tests.Launcher
             Directory.CreateDirectory(Path.Combine(theme, "Widgets/Wide"));
             File.WriteAllText(Path.Combine(theme, "Widgets/Wide/widget.xml"), "<panel name=\"Wide\"><text name=\"WideText\" text=\"wide\" width=\"300\" height=\"16\" /></panel>");
             File.WriteAllText(Path.Combine(theme, "config.xml"), "<theme><configuration name=\"Elements\"><skin textcolor=\"255,255,0\" /><page name=\"P\" layout=\"Cols\" cols=\"1\">"
-                + "<text name=\"Glyphs\" text=\"7\" textimages=\"" + Path.GetFileName(font) + "\\#$char#.png\" width=\"40\" height=\"20\" />"
+                + "<text name=\"Glyphs\" text=\"7&#10;7\" textimages=\"" + Path.GetFileName(font) + "\\#$char#.png\" width=\"40\" height=\"40\" />"
                 + "<panel name=\"Group\"><text name=\"Narrow\" text=\"n\" width=\"100\" height=\"16\" /><widgets name=\"Wide\" containerresizex=\"false\" /></panel>"
                 + "<row name=\"Contacts\" dock=\"width\" scrollingmode=\"Kinetic\" height=\"60\" layout=\"Rows\" rows=\"1\">"
                 + "<contacts name=\"FamilyGroup\" categoryfilter=\"Family\" showcategories=\"true\" width=\"48\" height=\"48\"><icon name=\"Call\" path=\".\\icon.png\" width=\"24\" height=\"24\" /></contacts>"
@@ -65,6 +65,9 @@ namespace Tests.Launcher
             Bitmap shot = Shot();
             Point p = IMacro.FindObject("Glyphs").AbsolutePosition;
             Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(p.X + 4, p.Y + 4).ToArgb());
+            // After a line break, the next glyph starts a line below, at the left.
+            int size = (int)(8 * Config.Current.VGACompat);
+            Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(p.X + 4, p.Y + size + 4).ToArgb());
         }
 
         [Fact]

@@ -173,9 +173,9 @@ namespace Tests.Launcher
         {
             IMacro box = Find("Box");
             int x = box.X;
-            // The finger going right is the OnSwipeLeft of the box, whose script moves it left.
+            // The finger going left is the OnSwipeLeft of the box, whose script moves it left.
             Point start = Middle(Find("Toggle"));
-            Drag(start, new Point(start.X + 120, start.Y));
+            Drag(start, new Point(start.X - 70, start.Y));
             Pump(delegate { return box.X == x - 20 * Config.Current.VGACompat; });
             Assert.Equal(x - 20 * Config.Current.VGACompat, box.X);
 

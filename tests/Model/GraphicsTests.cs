@@ -218,12 +218,19 @@ namespace Tests.Model
             Bitmap b = Solid(200, 200, Color.Black);
             using (TLGraphics g = new TLGraphics(Graphics.FromImage(b)))
             {
-                page.Render(g);
+                // The first render paints what the page was sized to.
+                using (Graphics plain = Graphics.FromImage(b))
+                    Assert.Equal(new RectangleF(0, 0, 200, 200), page.Render(g).GetBounds(plain));
                 page.Invalidate();
                 Assert.NotNull(page.Render(g));
                 SizeF size = g.MeasureString("Measured", fit.TextFont);
                 Assert.Equal((int)size.Width, fit.Width);
                 Assert.Equal((int)size.Height, fit.Height);
+                // A new font is measured again at the next paint.
+                fit.TextFont = new Font(FontFamily.GenericSansSerif, 20, FontStyle.Regular);
+                page.Invalidate();
+                page.Render(g);
+                Assert.Equal((int)g.MeasureString("Measured", fit.TextFont).Width, fit.Width);
             }
             int lines = 0;
             bool ink = false;

@@ -66,6 +66,7 @@ namespace Tests.Model
             parent.Add(centre);
             docked.Dock = Dock.Width;
             right.Anchor = Anchor.Right;
+            right.Anchor = Anchor.Right; // assigned again, it still follows once
             centre.Anchor = Anchor.Center;
             parent.Resize(300, 200);
             Assert.Equal(new Rectangle(0, 5, 300, 10), docked.Bounds);
@@ -152,6 +153,11 @@ namespace Tests.Model
             // A drag the other way moves it by as much, within the bounds.
             strip.Action_MouseDown(At(150, 10));
             strip.Action_MouseMove(At(50, 10));
+            Assert.Equal(-100, strip.X);
+            // Held still before the release, it does not coast.
+            Thread.Sleep(150);
+            strip.Action_MouseUp(At(50, 10));
+            TickUntil(delegate { return strip.X != -100; });
             Assert.Equal(-100, strip.X);
             kinetic.Dispose();
         }

@@ -65,5 +65,21 @@ namespace Tests.Model
             Type[] types = { typeof(Page), typeof(Panel), typeof(Row), typeof(Icono), typeof(Texto), typeof(Clock), typeof(Separator), typeof(PageBreak), typeof(FolderFilesGroup), typeof(ImagesGroup), typeof(RecentAppsGroup) };
             Assert.Equal(types, made.ConvertAll(r => r.GetType()).ToArray());
         }
+
+        [Fact]
+        public void AFileNameWithMarkupCharactersFillsATemplateWithChildren()
+        {
+            UseConfig();
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "Tom & <Jerry>.txt"), "");
+            XmlElement group = (XmlElement)Xml("<folderfiles><panel name='#@Name#'><text name='#@Name#'/></panel></folderfiles>");
+            group.SetAttribute("path", dir);
+            ThrottleLibrary.model.inst.Panel parent = Container(0, 0, 100, 100);
+            FolderFilesGroup files = new FolderFilesGroup(group, null);
+            parent.Add(files);
+            files.Init(new ListenerPool());
+            Assert.Equal("Tom & <Jerry>", ((IMacro)parent.Items[1]).Name);
+        }
     }
 }

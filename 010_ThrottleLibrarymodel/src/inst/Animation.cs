@@ -118,7 +118,7 @@ namespace ThrottleLibrary.model.inst
                 System.IO.MemoryStream bufferStream = animation.ToStream(frame);
                 Byte[] buffer = bufferStream.GetBuffer();
                 ThrottleLibrary.Util.IImage oImage;
-                ThrottleLibrary.Util.IImageWrapper.Factory.CreateImageFromBuffer(buffer, (uint)buffer.Length, ThrottleLibrary.Util.BufferDisposalFlag.BufferDisposalFlagGlobalFree, out oImage);
+                ThrottleLibrary.Util.IImageWrapper.Factory.CreateImageFromBuffer(buffer, (uint)buffer.Length, ThrottleLibrary.Util.BufferDisposalFlag.BufferDisposalFlagNone, out oImage);
 
                 ThrottleLibrary.Util.ImageInfo images;
                 oImage.GetImageInfo(out images);
@@ -185,6 +185,7 @@ namespace ThrottleLibrary.model.inst
                 if ( imagen != null && imagen.CanBeRecovered  )
                 {
                     imagen.Dispose();
+                    imagen = null;
                 }
                 animation = null;
             }

@@ -38,7 +38,7 @@ namespace ThrottleLibrary.model.inst
             dirty.MakeInfinite();
         }
 
-        bool hasDirty = true;
+        bool hasDirty = false;
         Rectangle dirtyRect = new Rectangle();
 
         /// <summary>

@@ -185,7 +185,8 @@ namespace ThrottleLibrary.model.inst
                     Point p = new Point(xx + Width / 2, yy  + Height / 2 );
                     // The centre is rotated by the current angle so the text turns about its own
                     // midpoint in the rotated space.
-                    gr.RotationCenter = new Point((int)(p.X * Math.Cos(rotAux) - p.Y * Math.Sin(rotAux)), (int)(p.X * Math.Sin(rotAux) + p.Y * Math.Cos(rotAux)));
+                    double rad = rotAux * Math.PI / 180;
+                    gr.RotationCenter = new Point((int)(p.X * Math.Cos(rad) - p.Y * Math.Sin(rad)), (int)(p.X * Math.Sin(rad) + p.Y * Math.Cos(rad)));
                     gr.RotationCenterOrig = p;
                     gr.Rotation = rotAux + (-90);
                     // sf is set in BeforePaint, so this depends on that pass having run with a

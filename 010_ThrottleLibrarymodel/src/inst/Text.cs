@@ -67,6 +67,10 @@ namespace ThrottleLibrary.model.inst
             set
             {
                 textFont = value;
+                // As with a new value: the next paint measures it again and rebuilds the run.
+                this.BeforePaint -= new TLPaintEventHandler(Text_BeforePaint);
+                this.BeforePaint += new TLPaintEventHandler(Text_BeforePaint);
+                run = null;
             }
         }
 
@@ -135,6 +139,7 @@ namespace ThrottleLibrary.model.inst
             set
             {
                 this.format = value;
+                run = null;
                 if (this.sformat != null)
                 {
                     sformat.Dispose();

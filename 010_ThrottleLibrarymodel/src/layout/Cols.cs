@@ -327,7 +327,8 @@ namespace ThrottleLibrary.model.layout
             }
 
             // The resize handler is hooked even when adding the cell failed, so size changes still
-            // relayout.
+            // relayout. One added by an earlier reset goes first, so it is hooked once.
+            obj.Resized -= new TLResizedEventHandler(obj_Resized);
             obj.Resized += new TLResizedEventHandler(obj_Resized);
             
         }

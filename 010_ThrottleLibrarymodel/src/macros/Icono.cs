@@ -71,6 +71,7 @@ namespace ThrottleLibrary.model.macros {
 	        if (imagenNoClicked != null && imagenNoClicked.CanBeRecovered) {
                 imagenNoClicked.Recover();
 	        }
+			if (bigicon != null && bigicon.CanBeRecovered) bigicon.Recover();
 
 		}
 
@@ -360,6 +361,7 @@ namespace ThrottleLibrary.model.macros {
 			FreeResources();
 			imagen = null;
 			imagenNoClicked=null;
+			bigicon=null;
 			loadResources(false);
 			Invalidate();
 			Events.RaiseEvent(Event.EventNames.Invalidate,this);

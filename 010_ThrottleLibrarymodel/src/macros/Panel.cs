@@ -170,10 +170,12 @@ namespace ThrottleLibrary.model.macros
 			try
 			{
 				System.Diagnostics.Debug.WriteLine("Reloading: " + Items.Count);
-				// Removes from the end so indices stay valid while items are removed.
+				// Removes from the end so indices stay valid while items are removed. The selection
+				// overlay stays, beneath the children added again.
 				for (int i = Items.Count - 1; i >= 0; i--)
 				{
 					RootObject m = Items[i];
+					if (m == selImg) continue;
 					Remove(m);
 					m.Dispose();
 				}

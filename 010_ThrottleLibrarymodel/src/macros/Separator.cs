@@ -15,8 +15,8 @@ namespace ThrottleLibrary.model.macros
 
         public model.inst.Separator MySeparator;
         /// <summary>
-        /// Holds the direction until Init creates the inner separator; after that the property
-        /// passes straight through to it.
+        /// Holds the direction that Init gives the inner separator it creates; the property also
+        /// passes straight through to any inner separator already there.
         /// </summary>
         int direction = -1;
 
@@ -63,6 +63,7 @@ namespace ThrottleLibrary.model.macros
             }
             set
             {
+                direction = value;
                 if (MySeparator == null)
                 {
                     direction = value;

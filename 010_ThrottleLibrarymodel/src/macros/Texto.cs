@@ -114,10 +114,11 @@ namespace ThrottleLibrary.model.macros
             if (Node.Attributes["options"] != null)
             {
                 string s = Node.Attributes["options"].InnerText;
+                // The options given replace the default Clip, so "none" turns clipping off.
+                this.options = RenderOptions.None;
                 foreach (String param in s.Split(' '))
                 {
-                    // Options are ORed into a value that already has Clip set, so "none" cannot
-                    // turn clipping off. An unknown word throws from Init.
+                    // An unknown word throws from Init.
                     this.options |= (RenderOptions)Enum.Parse(typeof(RenderOptions), param, true);
                 }
             }
@@ -265,11 +266,12 @@ namespace ThrottleLibrary.model.macros
                         case '\n':
                             if (img != null)
                             {
-                                // A line break moves the pen down by the unscaled height of the
-                                // last glyph image loaded, and x is not reset, so the next line
-                                // continues from the previous line's right edge. If no image has
-                                // loaded yet, the break is skipped.
-                                width += (int)img.Height;
+                                // A line break moves the pen down by the tallest scaled glyph of
+                                // the line, and back to the left margin. If no image has loaded
+                                // yet, the break is skipped.
+                                width += currentheight;
+                                height = this.leftmargin;
+                                currentheight = 0;
                             }
                             continue;
                         case ':':

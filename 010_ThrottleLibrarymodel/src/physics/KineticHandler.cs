@@ -50,10 +50,12 @@ namespace ThrottleLibrary.model.physics
         /// The release velocity is the last measured pointer speed, negated because updateSpeed
         /// measures previous minus current. It is clamped to ±2 px per ms, then scaled by 1.4 ×
         /// Acceleration. The start position, velocity and time are kept for the motion formula used
-        /// on each tick.
+        /// on each tick. The speed is measured once more at the release, so a pointer held still
+        /// for over 100 ms releases with none.
         /// </summary>
         void MovingObject_MouseUp(model.RootObject sender, TLMouseEventArgs args)
         {
+            updateSpeed(args.Point);
             MouseIsDown = false;
             speed2 = -acumulativespeedX;
             speedY2 = -acumulativespeedY;

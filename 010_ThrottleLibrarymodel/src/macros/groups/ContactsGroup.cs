@@ -335,7 +335,7 @@ namespace ThrottleLibrary.model.macros.groups
                         {
                             xat.InnerText = xat.InnerText.Replace("#@" + key + "#", vars[key]);
                         }
-                        xmlitem = xmlitem.Replace("#@" + key + "#", vars[key]);
+                        xmlitem = xmlitem.Replace("#@" + key + "#", System.Security.SecurityElement.Escape(vars[key]));
                     }
 
                     newitem.InnerXml = xmlitem;

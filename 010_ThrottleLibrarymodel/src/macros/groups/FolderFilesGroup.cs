@@ -48,10 +48,10 @@ namespace ThrottleLibrary.model.macros.groups
                     if(searchPattern!=null){
                         List<FileSystemInfo> flist = new List<FileSystemInfo>();
                         // Several patterns may be comma separated; a file matching two patterns is
-                        // listed twice.
+                        // listed twice. They pick files; folders come below.
                         foreach (string pat in searchPattern.Split(','))
                         {
-                            flist.AddRange(destpath.GetFileSystemInfos(pat));
+                            flist.AddRange(destpath.GetFiles(pat));
                         }
                         // With a pattern, all subfolders are always added regardless of the
                         // patterns, then everything is sorted by name ignoring case.
@@ -124,7 +124,7 @@ namespace ThrottleLibrary.model.macros.groups
                         {
                             a.InnerText = a.InnerText.Replace("#@" + s + "#", Config[s]);
                         }
-                        inner = inner.Replace("#@" + s + "#", Config[s]);
+                        inner = inner.Replace("#@" + s + "#", System.Security.SecurityElement.Escape(Config[s]));
                     }
                     NewNode.InnerXml = inner;
                     virtual_group.AppendChild(NewNode);

@@ -123,7 +123,7 @@ namespace ThrottleLibrary.model.macros.groups
                         {
                             a.InnerText = a.InnerText.Replace("#@" + s + "#", Config[s]);
                         }
-                        inner = inner.Replace("#@" + s + "#", Config[s]);
+                        inner = inner.Replace("#@" + s + "#", System.Security.SecurityElement.Escape(Config[s]));
                     }
                     NewNode.InnerXml = inner;
                     virtual_group.AppendChild(NewNode);

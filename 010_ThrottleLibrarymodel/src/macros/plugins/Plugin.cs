@@ -82,7 +82,13 @@ namespace ThrottleLibrary.model.macros.plugins
            
             if (tp != null)
                 tp.Resize += new EventHandler(tp_Resize);
+            if (tp != null)
+                size = tp.Size;
         }
+        /// <summary>
+        /// The component's size as of its last Resize, the old size of the next one.
+        /// </summary>
+        private Size size;
 
         /// <summary>
         /// Mirrors the component's new size and raises Resized with the old and new size, for
@@ -91,7 +97,8 @@ namespace ThrottleLibrary.model.macros.plugins
         void tp_Resize(object sender, EventArgs e)
         {
            
-            System.Drawing.Size old = new System.Drawing.Size(Width, Height);
+            System.Drawing.Size old = size;
+            size = new Size(tp.Width, tp.Height);
             this.Height = this.tp.Height;
             this.Width = this.tp.Width;
             Debug.WriteLine("Plugin resized " + tp.Height);

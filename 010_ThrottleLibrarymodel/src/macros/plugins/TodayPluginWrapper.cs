@@ -105,9 +105,9 @@ namespace ThrottleLibrary.model.macros.plugins
 
         IntPtr Host_GetColor(IntPtr hWnd)
         {
-            // Only the RGB bits are kept; the alpha byte is masked off to form a COLORREF-style
-            // value.
-            return (IntPtr)(0x00FFFFFF & Util.Config.Current.skin.textColor.ToArgb());
+            // A COLORREF: red in the low byte, then green and blue, and no alpha.
+            System.Drawing.Color c = Util.Config.Current.skin.textColor;
+            return (IntPtr)(c.R | (c.G << 8) | (c.B << 16));
         }
 
         void PageContainerWrapper_Updated(object sender, EventArgs e)
