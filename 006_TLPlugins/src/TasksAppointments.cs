@@ -240,9 +240,8 @@ namespace TLPlugins
                             Store.Set(i, "ToString", app.ToString());
 
                             i++;
-                            // With no "maxitems" argument, max stays 0, so this test is true after
-                            // the first item and only one entry is ever stored.
-                            if (i >= max)
+                            // With no "maxitems" argument, max stays 0 and every item is stored.
+                            if (max > 0 && i >= max)
                                 break;
 
                         }
@@ -292,9 +291,8 @@ namespace TLPlugins
                             Store.Set(ti, "ToString", task.ToString());
 
                             ti++;
-                            // With no "maxitems" argument, max stays 0, so only the first task is
-                            // stored.
-                            if (ti >= max)
+                            // With no "maxitems" argument, max stays 0 and every task is stored.
+                            if (max > 0 && ti >= max)
                                 break;
 
                         }

@@ -145,6 +145,9 @@ namespace ThrottleCalPlugin
         DateTime currentDate = DateTime.Now;
         DateTime startDate = DateTime.Now;
         int marginx = 10, marginy = 10, extratop = 12;
+        // Where the last paint drew the day rows, for hit-testing taps.
+        float daysTop, daysHeight;
+        int daysRows;
 
         private IContainer components = null;
 
@@ -168,15 +171,15 @@ namespace ThrottleCalPlugin
         private int GetRelativeDayNumberForPoint(Point e)
         {
             // Integer division before the float cast: with Width 240 and marginx 10, 220/7 gives
-            // 31, not 31.43, so hit-testing uses whole-pixel cells. These cells ignore extratop,
-            // so they do not line up exactly with the drawn grid.
+            // 31, not 31.43, so hit-testing uses whole-pixel cells, as drawn. Rows are those the
+            // last paint drew.
             float daywidth = (this.Width - 2 * marginx) / 7;
-            float dayheight = (this.Height - 2 * marginy) / 6;
+            float dayheight = daysHeight;
             int daynumberx = (int)((e.X - marginx) / daywidth);
-            int daynumbery = (int)((e.Y - marginy) / dayheight);
-            // Row 0 is the weekday-name header, so it maps to negative numbers. The first day row
-            // maps to 0..6, and each number is an offset from startDate.
-            return (daynumbery - 1) * 7 + daynumberx;
+            int daynumbery = (int)Math.Floor((e.Y - marginy - daysTop) / dayheight);
+            // Above the day rows, the weekday-name header maps to negative numbers. The first day
+            // row maps to 0..6, and each number is an offset from startDate.
+            return daynumbery * 7 + daynumberx;
         }
 
         void ThrottleCalPlugin_MouseUp(object sender, MouseEventArgs e)
@@ -192,9 +195,9 @@ namespace ThrottleCalPlugin
                 return;
             }
             int d = GetRelativeDayNumberForPoint(new Point(e.X, e.Y));
-            // Only taps whose press and release fall on the same day cell open the calendar. 35
-            // caps the offset at the start of the sixth row.
-            if ((d >= 0) && (d <= 35) && (d == GetRelativeDayNumberForPoint(mousedown)))
+            // Only taps whose press and release fall on the same day cell of a drawn row open the
+            // calendar.
+            if ((d >= 0) && (d < daysRows * 7) && (d == GetRelativeDayNumberForPoint(mousedown)))
             {
                 Debug.WriteLine("EXEC: "+launch+" calendar -d" + startDate.AddDays(d).ToString("yyyyMMdd") + " -vd");
                 Process.Start(launch, "calendar -d" + startDate.AddDays(d).ToString("yyyyMMdd") + " -vd");
@@ -374,7 +377,9 @@ namespace ThrottleCalPlugin
             String p = s.Name;
             s.Dispose();
 
-            g.DrawString(title + " - " + currentDate.Year, new Font(p, 13, FontStyle.Bold), new SolidBrush(titleColor), new RectangleF(0, 0, Screen.PrimaryScreen.WorkingArea.Width, extratop), sf);
+            // Fonts, brushes and pens are released after each use.
+            using (Font f = new Font(p, 13, FontStyle.Bold)) using (SolidBrush b = new SolidBrush(titleColor))
+                g.DrawString(title + " - " + currentDate.Year, f, b, new RectangleF(0, 0, Screen.PrimaryScreen.WorkingArea.Width, extratop), sf);
 
             sf.LineAlignment = StringAlignment.Center;
             // Draw names of the days
@@ -390,20 +395,26 @@ namespace ThrottleCalPlugin
                     day++;
                     if (day > 6) day = 0;
                 }
-                g.DrawString("" + daysNames[day].ToUpper()[0], new Font(p, 12, FontStyle.Bold), new SolidBrush(daysColor), new RectangleF(marginx + eachw * i, marginy + extratop, eachw, eachh), sf);
+                using (Font f = new Font(p, 12, FontStyle.Bold)) using (SolidBrush b = new SolidBrush(daysColor))
+                    g.DrawString("" + daysNames[day].ToUpper()[0], f, b, new RectangleF(marginx + eachw * i, marginy + extratop, eachw, eachh), sf);
             }
 
             // Draw columns
             for (int i = 1; i < 7; i++)
             {
                 int x = (int)(marginx + i * eachw);
-                g.DrawLine(new Pen(lineColor), x, marginy + extratop, x, totalh + marginy);
+                using (Pen pen = new Pen(lineColor))
+                    g.DrawLine(pen, x, marginy + extratop, x, totalh + marginy);
             }
             // Draw First row line
-            g.DrawLine(new Pen(lineColor), marginx, (int)(marginy + eachh + extratop), totalw + marginx, (int)(marginy + eachh + extratop));
+            using (Pen pen = new Pen(lineColor))
+                g.DrawLine(pen, marginx, (int)(marginy + eachh + extratop), totalw + marginx, (int)(marginy + eachh + extratop));
             int startdraw = (int)eachh + extratop;
             // Calculate new size for calendar days
             eachh = eachh * 4 / (rows - 2);
+            daysTop = startdraw;
+            daysHeight = eachh;
+            daysRows = rows - 1;
 
             // now is the grid's first cell here, which is the same key that startDate holds after
             // painting. di_Loaded compares against that key.
@@ -416,17 +427,21 @@ namespace ThrottleCalPlugin
             for (int j = 0; j < rows - 1; j++)
                 for (int i = 0; i < 7; i++)
                 {
-                    g.DrawString("" + now.Day,
-                        new Font(p, now.Month == currentDate.Month ? 10 : 9, now.Month == currentDate.Month ? FontStyle.Bold : FontStyle.Regular),
-                        new SolidBrush(Appointments.ContainsKey(now.ToFileTimeUtc()) ? appointmentColor : daysColor),
-                        new RectangleF(marginx + eachw * i, marginy + eachh * j + startdraw, eachw, eachh), sf);
+                    using (Font f = new Font(p, now.Month == currentDate.Month ? 10 : 9, now.Month == currentDate.Month ? FontStyle.Bold : FontStyle.Regular))
+                    using (SolidBrush b = new SolidBrush(Appointments.ContainsKey(now.ToFileTimeUtc()) ? appointmentColor : daysColor))
+                        g.DrawString("" + now.Day,
+                            f,
+                            b,
+                            new RectangleF(marginx + eachw * i, marginy + eachh * j + startdraw, eachw, eachh), sf);
                     // Today is matched by its short date string, so the time of day is ignored.
                     if (now.ToShortDateString() == DateTime.Now.ToShortDateString())
                     {
-                        g.DrawRectangle(new Pen(todayColor), new Rectangle((int)(marginx + eachw * i), (int)(marginy + eachh * j + startdraw), (int)eachw, (int)eachh));
+                        using (Pen pen = new Pen(todayColor))
+                            g.DrawRectangle(pen, new Rectangle((int)(marginx + eachw * i), (int)(marginy + eachh * j + startdraw), (int)eachw, (int)eachh));
                     }
                     now = now.AddDays(1);
                 }
+            sf.Dispose();
 
             return start;
         }

@@ -95,7 +95,7 @@ namespace TLStocks
 			if ( ( DateTime.Now - config.LastUpdate ).TotalMinutes > config.UpdateTime )
 			{
 				// With intelligent update, only update during trading hours
-				if ( !config.IntelUpdate || ( DateTime.Now.Hour > 9 && DateTime.Now.Hour < 18 ) )
+				if ( !config.IntelUpdate || ( DateTime.Now.Hour >= 9 && DateTime.Now.Hour < 18 ) )
 				{
 					Debug.WriteLine( "Updating stocks..." );
 					// Fetched on a worker thread so the timer tick returns at once; LoadData is
@@ -281,6 +281,8 @@ namespace TLStocks
                         // Config is re-read from disk because the dialog saved its own Config
                         // instance on close.
                         config.Load();
+                        // A new interval may start or stop the update timer.
+                        CheckRegister();
                         int next = config.stocks.Count;
                         Debug.WriteLine("Config saved!!");
 						new Thread( delegate() {

@@ -43,6 +43,8 @@ namespace TLWeather
 
 		private Dictionary<string,Location> locationsMap=new Dictionary<string,Location>();
 		private List<Location> locations=new List<Location>();
+		// Refreshes take this lock, as the two collections are replaced within them.
+		private object updating=new object();
 
 		static AccuWeather()
 		{
@@ -250,7 +252,7 @@ namespace TLWeather
 
 		private void pUpdate()
 		{
-			lock (locationsMap)
+			lock (updating)
 			{
 				lock (locations)
 				{
@@ -269,6 +271,8 @@ namespace TLWeather
 						if (l.Equals("auto"))
 						{
 							actual=found;
+							// Without a location found, there is nothing to fetch for it.
+							if (actual==null) continue;
 						}
 
 						Location result=getSource(actual).GetWeather(actual,config,ref success);
@@ -316,7 +320,7 @@ namespace TLWeather
 					}
 					
 				} // Lock locations
-			} // Lock locationsMap
+			} // Lock updating
 		}
 
 		private void WriteData()

@@ -234,14 +234,19 @@ namespace Tests.Launcher
                 Ui.MoveTo(calendar, new Point(x, 60));
             Ui.Up(calendar, new Point(10, 60));
             Pump(delegate { return false; }, 200);
-            int zoom = Screen.PrimaryScreen.WorkingArea.Width > 320 ? 2 : 1;
-            float cellWidth = (calendar.Width - 20 * zoom) / 7, cellHeight = (calendar.Height - 20 * zoom) / 6;
-            Ui.Tap(calendar, new Point((int)(10 * zoom + cellWidth * 3.5), (int)(10 * zoom + cellHeight * 1.5)));
-            DateTime first = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(1);
+            DateTime month = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(1), first = month;
             while (first.DayOfWeek != System.Globalization.DateTimeFormatInfo.CurrentInfo.FirstDayOfWeek) first = first.AddDays(-1);
-            string opened = "poutlook.exe calendar -d" + first.AddDays(3).ToString("yyyyMMdd") + " -vd";
-            Pump(delegate { return Started().Contains(opened); });
-            Assert.Contains(opened, Started());
+            // The cells as drawn: the day names' row under the title, then the weeks share the rest.
+            int zoom = Screen.PrimaryScreen.WorkingArea.Width > 320 ? 2 : 1;
+            int weeks = (int)Math.Ceiling((DateTime.DaysInMonth(month.Year, month.Month) + (month - first).Days) / 7f);
+            float cellWidth = (calendar.Width - 20 * zoom) / 7, names = (calendar.Height - 32 * zoom) / 6, cellHeight = names * 4 / (weeks - 1);
+            foreach (int week in new[] { 0, weeks - 1 })
+            {
+                Ui.Tap(calendar, new Point((int)(10 * zoom + cellWidth * 3.5), (int)(22 * zoom + names + cellHeight * (week + 0.5))));
+                string opened = "poutlook.exe calendar -d" + first.AddDays(week * 7 + 3).ToString("yyyyMMdd") + " -vd";
+                Pump(delegate { return Started().Contains(opened); });
+                Assert.Contains(opened, Started());
+            }
 
             // The Today item is not installed: the wrapper holds no window and keeps its place.
             TodayPluginWrapper today = window.Controls.OfType<TodayPluginWrapper>().Single();

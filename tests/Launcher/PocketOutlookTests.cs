@@ -31,7 +31,7 @@ namespace Tests.Launcher
                 + "<plugin name=\"Month\" " + plugin + " class=\"TLPlugins.Calendar\"><param name=\"type\" value=\"Month\" /></plugin>"
                 + "<plugin name=\"Week\" " + plugin + " class=\"TLPlugins.Calendar\"><param name=\"type\" value=\"Week\" /></plugin>"
                 + "<plugin name=\"DayNames\" " + plugin + " class=\"TLPlugins.Calendar\"><param name=\"type\" value=\"DayNames\" /></plugin>"
-                + "<plugin name=\"Tasks\" " + plugin + " class=\"TLPlugins.TasksAppointments\"><param name=\"type\" value=\"Tasks\" /><param name=\"maxitems\" value=\"5\" /></plugin>"
+                + "<plugin name=\"Tasks\" " + plugin + " class=\"TLPlugins.TasksAppointments\"><param name=\"type\" value=\"Tasks\" /></plugin>"
                 + "<plugin name=\"Soon\" " + plugin + " class=\"TLPlugins.TasksAppointments\"><param name=\"type\" value=\"Appointments\" /><param name=\"maxitems\" value=\"5\" />"
                 + "<param name=\"restrict\" value=\"[Start] &gt;= &quot;" + today.AddDays(-1).ToShortDateString() + "&quot;\" /></plugin>"
                 + "</page></configuration></theme>");
@@ -90,6 +90,7 @@ namespace Tests.Launcher
         public void AppointmentsAreRestrictedAndTasksToggle()
         {
             Pump(delegate { return Value("Tasks.Count") == "2"; });
+            Assert.Equal("2", Value("Tasks.Count")); // with no maxitems, every task
             Assert.Equal("Dentist", Value("Soon.0.Subject"));
             Assert.Equal("1", Value("Soon.Count"));
             Assert.Equal("Buy milk", Value("Tasks.0.Subject"));

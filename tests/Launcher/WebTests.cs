@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ThrottleControls;
@@ -140,6 +142,16 @@ namespace Tests.Launcher
             Assert.DoesNotContain("ACME", config);
             Pump(delegate { return Value("Quotes.3.name") == "GLOBX"; }, 5000);
             Assert.Equal("GLOBX", Value("Quotes.3.name"));
+
+            // Set to Never, the update timer stops.
+            Ui.WhenModal(delegate(Form f)
+            {
+                Ui.Find<TLComboBox>(((TLDialog)f).MainPanel, c => true).Value = "-1";
+                f.Menu.MenuItems[0].PerformClick();
+            });
+            Send("Quotes:Config()");
+            Type stocks = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "TLStocks").GetType("TLStocks.Stocks");
+            Assert.False(((System.Windows.Forms.Timer)stocks.GetField("timer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Enabled);
         }
 
         [Fact]

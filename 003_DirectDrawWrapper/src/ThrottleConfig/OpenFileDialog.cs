@@ -194,7 +194,7 @@ namespace ThrottleConfig {
         private bool updating = false;
         //
         // pour le standard open file dialog
-        private string filter = string.Empty;
+        private string filter = "*";
         private string fileName = string.Empty;
 
         /// <summary>
