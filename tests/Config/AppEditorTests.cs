@@ -142,6 +142,9 @@ namespace Tests.Configuration
         public void NewApplicationTakesAPathFromTheFileDialogAndANewCategory()
         {
             File.WriteAllText(Path.Combine(Root, "Windows/notepad.exe"), "");
+            // A folder that holds only a folder: its category has no entry of its own.
+            Directory.CreateDirectory(Path.Combine(Root, "Windows/Start Menu/Extras/Tools"));
+            File.WriteAllText(Path.Combine(Root, "Windows/Start Menu/Extras/Tools/Chess.lnk"), "21#\\Windows\\chess.exe");
             using (AppEditor editor = Ui.Show(new AppEditor()))
             {
                 Ui.WhenModal<Editar_Nueva>(delegate(Editar_Nueva e)
@@ -172,11 +175,22 @@ namespace Tests.Configuration
                     TreeNode tools = tree.Nodes[tree.Nodes.Count - 1];
                     Assert.Equal("Tools", tools.Text);
                     tools.Checked = true;
+                    // A category within one already ticked, and a root with no entry of its own.
+                    foreach (TreeNode root in tree.Nodes)
+                        if (root.Text == "Programs")
+                        {
+                            root.Nodes[0].Checked = true;
+                            root.Checked = true;
+                        }
+                        else if (root.Text == "Extras")
+                            root.Checked = true;
                     Control<TextBox>(e, "nombre").Text = "Notepad";
                     e.Menu.MenuItems[0].PerformClick();
                 });
                 Ui.Tap(editor, Ui.Find<TLAdvancedInput>(Section(editor, "all"), a => a.Value == "Add application"));
                 Assert.Equal("Notepad", Names(Cat("Tools")));
+                Assert.Contains("Notepad", Names(Cat("Programs")));
+                Assert.Equal("Notepad", Names(Cat("Extras")));
                 Assert.NotNull(Ui.Find<TLDropDownPanel>(editor.MainPanel, p => p.Text == "Tools"));
             }
         }

@@ -164,6 +164,10 @@ namespace Tests.Configuration
         [Fact]
         public void ContactWidgetIsAddedAndDeleted()
         {
+            // A name with markup characters in it.
+            string pim = Path.Combine(Root, "Windows/pim.xml");
+            File.WriteAllText(pim, File.ReadAllText(pim).Replace("lastname=\"Vale\" categories=\"ThrottlePhotoDial,Family\" mobile", "lastname=\"Vale &amp; &quot;Sons&quot;\" categories=\"ThrottlePhotoDial,Family\" mobile"));
+            const string widget = "Contact-Ana Vale & \"Sons\"-+34 600 000 101";
             using (WidgetManager wm = Ui.Show(new WidgetManager("", Path.Combine(Themes, "Example"))))
             {
                 Ui.WhenModal(delegate(Form contacts)
@@ -176,18 +180,18 @@ namespace Tests.Configuration
                         numbers.Menu.MenuItems[0].PerformClick();
                     });
                     ListBox list = (ListBox)contacts.Controls[0];
-                    list.SelectedIndex = list.Items.IndexOf("Ana Vale");
+                    list.SelectedIndex = list.Items.IndexOf("Ana Vale & \"Sons\"");
                     contacts.Menu.MenuItems[0].PerformClick();
                 });
                 Ui.Tap(wm, Ui.Find<TLAdvancedInput>(wm.MainPanel, a => a.Value == "Add Contact"));
-                string dir = Path.Combine(WidgetManager.WidgetsPath.Replace('\\', '/'), "Contact-Ana Vale-+34 600 000 101");
+                string dir = Path.Combine(WidgetManager.WidgetsPath.Replace('\\', '/'), widget);
                 Assert.Contains("path=\":Contact:101:", File.ReadAllText(Path.Combine(dir, "widget.xml")));
 
-                TLVerticalPanel row = Ui.Find<TLVerticalPanel>(wm.MainPanel, r => r.Name == "Contact-Ana Vale-+34 600 000 101");
+                TLVerticalPanel row = Ui.Find<TLVerticalPanel>(wm.MainPanel, r => r.Name == widget);
                 Ui.Answer(DialogResult.Yes);
                 Ui.Tap(wm, ((TLHorizontalPanel)row.Controls[0]).Controls[2]);
                 Assert.False(Directory.Exists(dir));
-                Assert.Null(Ui.Find<TLVerticalPanel>(wm.MainPanel, r => r.Name == "Contact-Ana Vale-+34 600 000 101"));
+                Assert.Null(Ui.Find<TLVerticalPanel>(wm.MainPanel, r => r.Name == widget));
             }
         }
     }

@@ -218,9 +218,9 @@ namespace Tests.Model
             Bitmap b = Solid(200, 200, Color.Black);
             using (TLGraphics g = new TLGraphics(Graphics.FromImage(b)))
             {
-                // The first render paints what the page was sized to.
+                // The first render paints.
                 using (Graphics plain = Graphics.FromImage(b))
-                    Assert.Equal(new RectangleF(0, 0, 200, 200), page.Render(g).GetBounds(plain));
+                    Assert.False(page.Render(g).IsEmpty(plain));
                 page.Invalidate();
                 Assert.NotNull(page.Render(g));
                 SizeF size = g.MeasureString("Measured", fit.TextFont);

@@ -223,7 +223,10 @@ namespace DirectDrawWrapper {
             // dwSize is filled in here for every description, so callers need not set it.
             surDesc.dwSize = (uint)Marshal.SizeOf(typeof(DDSURFACEDESC));
             IDDrawSurface surDraw;
-            _ddraw.CreateSurface(ref surDesc, out surDraw, IntPtr.Zero);
+            uint result = _ddraw.CreateSurface(ref surDesc, out surDraw, IntPtr.Zero);
+            if (result != 0) {
+                throw ExceptionUtil.Create(result);
+            }
             return new Surface(this, surDraw);
         }
 

@@ -272,7 +272,7 @@ namespace DirectDrawWrapper
 	public interface IDirectDrawClipper
 	{
 		uint GetClipList (tagRECT lpRect, ref RGNDATA lpClipList,
-			ref ushort lpdwSize);
+			ref uint lpdwSize);
 		uint GetHWnd (ref IntPtr lpHwnd);
 		uint IsClipListChanged (out bool lpbChanged);
 		unsafe uint SetClipList (RGNDATA* lpClipList, uint dwFlags);

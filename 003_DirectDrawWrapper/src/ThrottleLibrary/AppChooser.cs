@@ -186,7 +186,8 @@ namespace ThrottleLibrary {
 					htImages.Add(app.GetIconNoDef(),imageindex);
 					Resources.Add(b);
 				}
-			} else {
+			} else if( app.GetExec()!=null ) {
+				// An app with neither icon nor executable keeps the first image.
 				if( htImages.ContainsKey(app.GetExec()) ) {
 					imageindex=(int)htImages[app.GetExec()];
 				} else {

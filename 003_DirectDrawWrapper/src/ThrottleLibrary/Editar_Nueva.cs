@@ -175,10 +175,13 @@ namespace ThrottleLibrary
                 pos = s.IndexOf("/");
                 if (pos > 0)
                 {
-                    // A child whose root has no entry of its own still gets a root node. That node
-                    // has no Tag, so checking it would fail in AfterCheck.
+                    // A child whose root has no entry of its own still gets a root node, tagged with
+                    // the root's name.
                     if (rootNode == null || rootNode.Text != s.Substring(0, pos))
+                    {
                         rootNode = Categories.Nodes.Add(s.Substring(0, pos));
+                        rootNode.Tag = rootNode.Text;
+                    }
                     subCategory = rootNode.Nodes.Add(s.Substring(pos + 1));
                     subCategory.Tag = s;
                 }
@@ -205,9 +208,9 @@ namespace ThrottleLibrary
 
         private void addCategory(string s)
         {
-            // Substring match. If "Games/Card" is already listed, adding "Card" is skipped, and an
-            // empty name always counts as present.
-            if (categorias.Text.IndexOf(s) >= 0)
+            // Whole entries are matched, so "Card" is added beside "Games/Card", and an empty name
+            // always counts as present.
+            if (s.Length == 0 || Array.IndexOf(categorias.Text.Split(','), s) >= 0)
                 return;
             if (categorias.Text.Length > 0)
                 categorias.Text += ",";
@@ -235,8 +238,7 @@ namespace ThrottleLibrary
         }
 
         /// <summary>
-        /// Tag holds the full "root/child" path. A node added without a Tag would throw here when
-        /// checked.
+        /// Tag holds the full "root/child" path, or a root's name.
         /// </summary>
         private void Categories_AfterCheck(object sender, TreeViewEventArgs e)
         {

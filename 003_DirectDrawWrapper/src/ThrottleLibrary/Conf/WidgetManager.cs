@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
+using System.Security;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
@@ -314,12 +315,12 @@ namespace ThrottleLibrary.Conf{
                     string widgetName = "ShortCut_" + a.GetName();
                     rootNode.SetAttribute("name", widgetName);
                     xmldoc.AppendChild(rootNode);
-                    // The app name is concatenated into raw XML, so a quote or angle bracket in it
-                    // changes the markup that InnerXml parses.
-                    string widget = "<configuration name=\"" + widgetName + "\" description=\"Widget to " + widgetName + " \" minthrottleversion=\"1.0\" comments=\"This is a custom shortcut widget you can change whether to show the text\" createdby=\"You :)\">"+
+                    // The app name is concatenated into raw XML, escaped so that a quote, ampersand
+                    // or angle bracket in it stays text.
+                    string widget = "<configuration name=\"" + SecurityElement.Escape(widgetName) + "\" description=\"Widget to " + SecurityElement.Escape(widgetName) + " \" minthrottleversion=\"1.0\" comments=\"This is a custom shortcut widget you can change whether to show the text\" createdby=\"You :)\">"+
                     "<variables>"+
                     "<var name=\"Separator\" description=\"#L:Configuration#\" default=\"\" type=\"separator\" />" +
-                    "<var name=\"Title\" description=\"#L:Title#\" default=\"" + a.GetName() + "\" type=\"string\" />" +
+                    "<var name=\"Title\" description=\"#L:Title#\" default=\"" + SecurityElement.Escape(a.GetName()) + "\" type=\"string\" />" +
                     "<var name=\"ShowText\" description=\"#L:Show text#\" default=\"true\" type=\"boolean\" /></variables></configuration>";
                     rootNode.InnerXml = widget;
                     XmlElement ap = a.GetXML(xmldoc, 0, 0);
@@ -367,7 +368,7 @@ namespace ThrottleLibrary.Conf{
                     rootNode.SetAttribute("name", "Contact-" + name);
                     xmldoc.AppendChild(rootNode);
                     string icon = "";
-                    icon += "<configuration name=\"Contact-"+name+"\" description=\"Widget for "+co.ToString()+" \" minthrottleversion=\"1.0\" comments=\"This is a custom contact widget you can change the size of the picture and show or hide the text\" createdby=\"You :)\">" +
+                    icon += "<configuration name=\"Contact-"+SecurityElement.Escape(name)+"\" description=\"Widget for "+SecurityElement.Escape(co.ToString())+" \" minthrottleversion=\"1.0\" comments=\"This is a custom contact widget you can change the size of the picture and show or hide the text\" createdby=\"You :)\">" +
                     "<variables>" +
                     "<var name=\"Seaparator\" description=\"#L:Configuration#\" default=\"\" type=\"separator\" />" +
                     "<var name=\"ShowText\" description=\"#L:Show text#\" default=\"true\" type=\"boolean\" />" +
@@ -376,8 +377,8 @@ namespace ThrottleLibrary.Conf{
                     "</variables></configuration>";
                     // The icon path holds the contact's ItemId and the Width and Height variables,
                     // each limited to 20 to 200 with a default of 60.
-                    icon += "<icon name=\"" + co.ToString() + "\" path=\":Contact:" + co.ItemId + ":#@Contact-" + name + ".Width#:#@Contact-" + name + ".Height#\" showtext=\"#@Contact-" + name + ".ShowText#\">";
-                    icon += "<event type=\"Click\"><action execute=\":Call\" parameters=\"" + property + "\" /></event>";
+                    icon += "<icon name=\"" + SecurityElement.Escape(co.ToString()) + "\" path=\":Contact:" + co.ItemId + ":#@Contact-" + SecurityElement.Escape(name) + ".Width#:#@Contact-" + SecurityElement.Escape(name) + ".Height#\" showtext=\"#@Contact-" + SecurityElement.Escape(name) + ".ShowText#\">";
+                    icon += "<event type=\"Click\"><action execute=\":Call\" parameters=\"" + SecurityElement.Escape(property) + "\" /></event>";
                     icon += "</icon>";
                     rootNode.InnerXml = icon;
                     // No try here, unlike the app shortcut; a failed save throws out of the click

@@ -106,9 +106,8 @@ namespace ThrottleLibrary.Util
                                                           ShellIcon.Win32.SHGFI_SMALLICON));
  
             //return the Icon
-            Icon MyOIcon = Icon.FromHandle(shinfo.hIcon);
-            // The HICON is destroyed right after Icon.FromHandle wraps it, so the returned Icon
-            // holds a handle that has already been released.
+            // The returned Icon is a copy, so the HICON can be destroyed right after.
+            Icon MyOIcon = (Icon)Icon.FromHandle(shinfo.hIcon).Clone();
             ShellIcon.DestroyIcon(shinfo.hIcon);
             return MyOIcon;
         }
@@ -131,9 +130,8 @@ namespace ThrottleLibrary.Util
                                                           ShellIcon.Win32.SHGFI_LARGEICON));
 
             //return the Icon
-            Icon MyOIcon = Icon.FromHandle(shinfo.hIcon);
-            // Releases the HICON that the returned Icon was built from, exactly as in
-            // GetSmallIcon.
+            // A copy is returned and the HICON released, exactly as in GetSmallIcon.
+            Icon MyOIcon = (Icon)Icon.FromHandle(shinfo.hIcon).Clone();
             ShellIcon.DestroyIcon(shinfo.hIcon);
             return MyOIcon;
         }

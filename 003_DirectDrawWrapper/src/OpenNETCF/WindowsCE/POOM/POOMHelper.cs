@@ -58,13 +58,17 @@ namespace OpenNETCF.WindowsCE.POOM
       StringBuilder sb = new StringBuilder(size);
       props = Marshal.AllocHGlobal(size); //allocate enough space
 
-	  if ( oItem.GetProps(propIDs, 0, 1, ref props, ref size, IntPtr.Zero) == HRESULT.S_FALSE)
+	  if ( oItem.GetProps(propIDs, 0, 1, ref props, ref size, IntPtr.Zero) != HRESULT.S_OK)
 	  {
 		  string s = Marshal.PtrToStringUni(props);
+		  Marshal.FreeHGlobal(props);
 		  System.Diagnostics.Debugger.Break();
 		  throw new Exception("Unable to read property");
 	  }
 
+      // The value is the string that the property's entry points to, 8 bytes in.
+      sb.Append(Marshal.PtrToStringUni(Marshal.ReadIntPtr(props, 8)));
+      Marshal.FreeHGlobal(props);
       return sb.ToString();
     }
   }

@@ -53,7 +53,7 @@ namespace OpenNETCF.WindowsCE.POOM
 			CEPROPVAL propVal = new CEPROPVAL();
 			propVal.PropertyID = 268501011;
 			propVal.Data = 3; //TRUE_FOR_ALL_PROCESSES | TRUE_FOR_LOCAL_PROCESS
-			if(item.SetProps(0, 1, (byte[])propVal) == HRESULT.S_FALSE)
+			if(item.SetProps(0, 1, (byte[])propVal) != HRESULT.S_OK)
 				throw new Exception("Failed to set property");
 			
 			// Save the folder property

@@ -321,7 +321,10 @@ namespace ThrottleLibrary.Componentes.AppDB
             XmlElement xe = xd.CreateElement("app");
             xe.SetAttribute("name", this.name);
             xe.SetAttribute("category", this.categories);
-            xe.SetAttribute("exec", this.exec);
+            // With no executable of its own, none is written, so the default shortcut still
+            // applies after a reload.
+            if (this.exec != null)
+                xe.SetAttribute("exec", this.exec);
             xe.SetAttribute("icon", this.icon);
             xe.SetAttribute("params", this.param);
             xe.SetAttribute("title", this.title);

@@ -110,6 +110,10 @@ namespace ThrottleLibrary.Componentes.AppDB
 			{
 				load();
 				UpdateCatalog();
+				if (Changed != null)
+				{
+					Changed();
+				}
 			}
 			else
 			{
@@ -247,9 +251,9 @@ namespace ThrottleLibrary.Componentes.AppDB
 					// presumably with ids filled in by App.
 					changes |= appNode.Attributes["id"] == null;
 					App app = new App(appNode);
-					// Stray icon.lnk entries and duplicate executables are skipped; the first
-					// occurrence wins.
-					if (!(app.GetExec().EndsWith("icon.lnk") || apps.ContainsKey(app.GetExec())))
+					// Stray icon.lnk entries, entries with no executable at all and duplicate
+					// executables are skipped; the first occurrence wins.
+					if (!(app.GetExec() == null || app.GetExec().EndsWith("icon.lnk") || apps.ContainsKey(app.GetExec())))
 						apps.Add(app.GetExec(), app);
 				}
 				foreach (App app in apps.Values)

@@ -29,7 +29,7 @@ namespace ThrottleLibrary.Componentes.AppDB {
 #region IComparer<App> Membros
             public int Compare(App x, App y) {
                 if (orderlist.Contains(x.Id) && orderlist.Contains(y.Id)) {
-                    return orderlist.IndexOf(x.Id) < orderlist.IndexOf(y.Id) ? -1 : 1;
+                    return orderlist.IndexOf(x.Id).CompareTo(orderlist.IndexOf(y.Id));
                 }
                 else if (orderlist.Contains(x.Id)) { 
                     return -1;

@@ -15,7 +15,7 @@ namespace ThrottleLibrary.Componentes.AppDB
 	{
 		private struct SHChangeNotifyEntry
 		{
-			public UInt64 EventMask;
+			public UInt32 EventMask;
 			public IntPtr WatchDir;
 			[MarshalAs(UnmanagedType.Bool)]
 			public Boolean Recursize;
@@ -91,7 +91,7 @@ namespace ThrottleLibrary.Componentes.AppDB
 				e.WatchDir = folder;
 				// Only create, delete and rename events for files and folders are watched;
 				// attribute and media events are left out.
-				e.EventMask = SHCNE_RENAMEITEM | SHCNE_CREATE | SHCNE_DELETE | SHCNE_MKDIR | SHCNE_RMDIR | SHCNE_RENAMEFOLDER;
+				e.EventMask = (UInt32)(SHCNE_RENAMEITEM | SHCNE_CREATE | SHCNE_DELETE | SHCNE_MKDIR | SHCNE_RMDIR | SHCNE_RENAMEFOLDER);
 				// Each folder is registered on its own, so subfolders are covered by separate
 				// AddFolder calls rather than a recursive watch.
 				e.Recursize = false;
@@ -107,9 +107,9 @@ namespace ThrottleLibrary.Componentes.AppDB
 		{
 			switch (m.Msg)
 			{
-				// WM_REGISTER and every other message return early; only WM_FILECHANGEINFO reaches
-				// the Changed event.
-				case WM_REGISTER: return;
+				// WM_REGISTER registers the folder it points to; every other message returns
+				// early, and only WM_FILECHANGEINFO reaches the Changed event.
+				case WM_REGISTER: pAddFolder(m.WParam); return;
 				case WM_FILECHANGEINFO: break;
 				default: return;
 			}
