@@ -271,8 +271,6 @@ namespace TLWeather
 						if (l.Equals("auto"))
 						{
 							actual=found;
-							// Without a location found, there is nothing to fetch for it.
-							if (actual==null) continue;
 						}
 
 						Location result=getSource(actual).GetWeather(actual,config,ref success);

@@ -186,8 +186,7 @@ namespace ThrottleLibrary {
 					htImages.Add(app.GetIconNoDef(),imageindex);
 					Resources.Add(b);
 				}
-			} else if( app.GetExec()!=null ) {
-				// An app with neither icon nor executable keeps the first image.
+			} else {
 				if( htImages.ContainsKey(app.GetExec()) ) {
 					imageindex=(int)htImages[app.GetExec()];
 				} else {
