@@ -57,10 +57,18 @@ namespace Tests.Configuration
             Assert.Equal("Bubble,Solitaire", Names(Cat("Programs/Games")));
             Assert.True(File.Exists(Path.Combine(Root, "Apps.xml")));
 
+            // One added while running is taken in when changes are looked for, and listeners are told.
+            int changed = 0;
+            db.Changed += delegate { changed++; };
+            File.WriteAllText(Path.Combine(Root, "Windows/Start Menu/Programs/Games/Chess.lnk"), "22#\\Windows\\bubble.exe");
+            db.UpdateChanges();
+            Assert.Equal("Bubble,Chess,Solitaire", Names(Cat("Programs/Games")));
+            Assert.Equal(1, changed);
+
             // An imported application whose shortcut is gone leaves the catalog.
             File.Delete(Path.Combine(Root, "Windows/Start Menu/Programs/Games/Bubble.lnk"));
             db.UpdateCatalog();
-            Assert.Equal("Solitaire", Names(Cat("Programs/Games")));
+            Assert.Equal("Chess,Solitaire", Names(Cat("Programs/Games")));
         }
 
         [Fact]

@@ -93,6 +93,9 @@ namespace Tests.Model
             Assert.True(sep.Y >= wide.Bottom + 4);
             Assert.True(d.Y >= sep.Bottom + 4);
             Assert.Equal(45, sep.Width);
+            // Set before its Init, the direction stays.
+            sep.Init(new ThrottleLibrary.Util.ListenerPool());
+            Assert.Equal(1, sep.Direction);
         }
 
         [Fact]
