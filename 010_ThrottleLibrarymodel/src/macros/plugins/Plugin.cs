@@ -81,9 +81,10 @@ namespace ThrottleLibrary.model.macros.plugins
             SetParent(Handle, parentHandle);
            
             if (tp != null)
+            {
                 tp.Resize += new EventHandler(tp_Resize);
-            if (tp != null)
                 size = tp.Size;
+            }
         }
         /// <summary>
         /// The component's size as of its last Resize, the old size of the next one.
