@@ -747,21 +747,22 @@ namespace ThrottleLibrary.model
         {
             if (Parent != null)
             {
-                // Earlier subscriptions go first, so each handler is registered once.
-                Parent.Resized -= new TLResizedEventHandler(Parent_Resized);
-                this.Resized -= new TLResizedEventHandler(RootObject_Resized);
                 bool unregister = true;
+                // Each handler is removed before it is added, so it is registered once.
                 if (Dock != Dock.None)
                 {
                     unregister = false;
                     this.AutoSize = false;
+                    Parent.Resized -= new TLResizedEventHandler(Parent_Resized);
                     Parent.Resized += new TLResizedEventHandler(Parent_Resized);
                     UpdateDockStatus();
                 }
                 if (Anchor != Anchor.None)
                 {
                     unregister = false;
+                    this.Resized -= new TLResizedEventHandler(RootObject_Resized);
                     this.Resized += new TLResizedEventHandler(RootObject_Resized);
+                    Parent.Resized -= new TLResizedEventHandler(Parent_Resized);
                     Parent.Resized += new TLResizedEventHandler(Parent_Resized);
                 }
                 // A new delegate for the same target and method compares equal, so this removes
