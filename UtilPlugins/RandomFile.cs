@@ -11,7 +11,7 @@ namespace UtilPlugins {
         string folder=null;
         string pattern=null;
         int every=0;
-        int num=1;
+        int number=1;
         DirectoryInfo di=null;
         Random rnd=new Random();
         
@@ -30,7 +30,7 @@ namespace UtilPlugins {
                         pattern=arguments["pattern"];
                     }
                     if(arguments.ContainsKey("number")){
-                        num=int.Parse(arguments["number"]);
+                        number=int.Parse(arguments["number"]);
                     }
                     if(every>0){
                         // updatetime is in seconds, so 60 gives a 60000 ms interval. Zero or a
@@ -52,8 +52,8 @@ namespace UtilPlugins {
             // before the first '(' picks the command, case-insensitively. An unknown name throws
             // from Enum.Parse.
             param=param.Substring(0,param.Length-1);
-            string[] separte=param.Split('(');
-            Messages method=(Messages)Enum.Parse(typeof(Messages),separte[0],true);
+            string[] parts=param.Split('(');
+            Messages method=(Messages)Enum.Parse(typeof(Messages),parts[0],true);
             switch (method) {
                 case Messages.Update:
                     Update(true);
@@ -78,7 +78,7 @@ namespace UtilPlugins {
                     if(list.Length>0){                        
                         // Each slot is drawn independently, so the same entry can appear in
                         // several slots, and directories are candidates as well as files.
-                        for(int i=0;i<num;i++){
+                        for(int i=0;i<number;i++){
                             int r=rnd.Next(list.Length);
                             Store.Set(i,"FullName",list[r].FullName);
                             Store.Set(i,"Name",list[r].Name);

@@ -28,8 +28,8 @@ namespace UtilPlugins {
         void Search_MessageReceived(Dictionary<string, string> arguments) {
             string param=arguments["parameters"];
             param=param.Substring(0,param.Length-1);
-            string[] separte=param.Split('(');
-            Messages method=(Messages)Enum.Parse(typeof(Messages),separte[0],true);
+            string[] parts=param.Split('(');
+            Messages method=(Messages)Enum.Parse(typeof(Messages),parts[0],true);
             switch (method) {
                 case Messages.Search:
                     TextInputDialog input=new TextInputDialog();

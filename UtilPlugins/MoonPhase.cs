@@ -16,10 +16,10 @@ namespace UtilPlugins {
             UpdatePhase();
         }
         public void UpdatePhase(){
-            DateTime l=DateTime.Now.ToUniversalTime();
-            int day=l.Day;
-            int month=l.Month;
-            int year=l.Year;
+            DateTime now=DateTime.Now.ToUniversalTime();
+            int day=now.Day;
+            int month=now.Month;
+            int year=now.Year;
             // January and February are counted as months 13 and 14 of the previous year, so the
             // month term keeps growing across the year boundary.
             if(month<3){
@@ -36,10 +36,10 @@ namespace UtilPlugins {
 		    // For example, a leftover fraction of 0.5 gives 14.0, which rounds to phase 14.
 		    // Fractions near 1 round to 28, which is wrapped to 0 below.
 		    double ag=jd*28;			        //scale the fraction to the 28 phase steps
-		    int ipg=(int)System.Math.Round(ag);	//calculate phase
-		    if(ipg>27){ipg=0;}
-            if(ipg<0){ipg=0;}
-            Store.Set(0,"phase",ipg.ToString());
+		    int phase=(int)System.Math.Round(ag);	//calculate phase
+		    if(phase>27){phase=0;}
+            if(phase<0){phase=0;}
+            Store.Set(0,"phase",phase.ToString());
             Store.Commit();
         }                
     }
