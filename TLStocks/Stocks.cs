@@ -148,16 +148,12 @@ namespace TLStocks
 				List<string> symbols = new List<string>();
 				Dictionary<String, StocksData> stocksdata = new Dictionary<string,StocksData>();
 
-				Stock stock;
-
-				foreach ( Stock s in config.stocks )
+				foreach ( Stock stock in config.stocks )
 				{
-					stock = s;
 					symbols.Add( stock.Symbol );
 				}
 
-				List<StocksData> sd;
-				sd = StocksData.getStocks( symbols.ToArray(), ref wascached );
+				List<StocksData> sd = StocksData.getStocks( symbols.ToArray(), ref wascached );
 				if ( !wascached )
 				{
 					Debug.WriteLine( "Update didn't use cache" );
@@ -170,10 +166,8 @@ namespace TLStocks
 					Debug.WriteLine("Not updated... used cache.");
 				}
 
-				StocksData data;
-				foreach ( StocksData ssd in sd )
+				foreach ( StocksData data in sd )
 				{
-					data = ssd;
 					if ( data.get( StocksData.NAME ) != null )
 					{
 						// Keyed by field NAME, which is the symbol returned by the server, so the
@@ -185,9 +179,8 @@ namespace TLStocks
 				// set earned value
 				float vearned = 0;
 				float vearnedtoday = 0;
-				foreach ( Stock s in config.stocks )
+				foreach ( Stock stock in config.stocks )
 				{
-					stock = s;
 					StocksData d = stocksdata.ContainsKey(stock.Symbol)?stocksdata[stock.Symbol]:null;
 					if ( d != null )
 					{
@@ -209,9 +202,8 @@ namespace TLStocks
 
 				i++; // now i = 1
 
-				foreach ( Stock s in config.stocks )
+				foreach ( Stock stock in config.stocks )
 				{
-					stock = s;
 					StocksData d = stocksdata.ContainsKey( stock.Symbol )?stocksdata[ stock.Symbol ]:null;
 
 					Store.Set( i, "name", stock.Symbol );
@@ -265,8 +257,7 @@ namespace TLStocks
 			// "(" picks the enum value, case-insensitively.
 			String[] parts = msg.Substring( 0, msg.Length - 1 ).Split( '(' );
 
-			Messages m;
-			m = (Messages) Enum.Parse( typeof( Messages ), parts[ 0 ], true );
+			Messages m = (Messages) Enum.Parse( typeof( Messages ), parts[ 0 ], true );
 
 			switch ( m )
 			{
