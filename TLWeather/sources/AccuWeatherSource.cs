@@ -63,10 +63,7 @@ namespace TLWeather.sources {
                 XmlNodeList nodes = doc.DocumentElement.GetElementsByTagName("day");
                 foreach (XmlNode n in nodes)
                     ret.Add(new Conditions(n, Forecast));
-                Location location_;
-
-                location_ = new Location(ret, location);
-                return location_;
+                return new Location(ret, location);
             } catch (WebException) {
                 conection = false;
                 Debug.WriteLine("Network not available");

@@ -46,8 +46,8 @@ namespace TLWeather {
             // Set to OK up front, so the dialog also saves when it is closed without using either
             // menu item; only Cancel_Click avoids the save.
             this.DialogResult = DialogResult.OK;
-            this.Load += new EventHandler(StocksConfig_Load);
-            this.Closed += new EventHandler(StocksConfig_Closed);
+            this.Load += new EventHandler(WeatherConfig_Load);
+            this.Closed += new EventHandler(WeatherConfig_Closed);
             this.Menu = new MainMenu();
             MenuItem ok = new MenuItem();
             ok.Text = "OK";
@@ -75,13 +75,13 @@ namespace TLWeather {
         /// Saving happens here, not in Ok_Click, so every close path goes through the same
         /// DialogResult check.
         /// </summary>
-        private void StocksConfig_Closed(object sender, EventArgs e) {
+        private void WeatherConfig_Closed(object sender, EventArgs e) {
             if (this.DialogResult == DialogResult.OK) {
                 config.Save();
             }
         }
 
-        private void StocksConfig_Load(object sender, EventArgs e) {
+        private void WeatherConfig_Load(object sender, EventArgs e) {
             LoadContents();
         }
         #endregion

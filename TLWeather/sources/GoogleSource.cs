@@ -100,8 +100,7 @@ namespace TLWeather.sources {
                 XmlNodeList nodes = doc.DocumentElement.GetElementsByTagName("icon");
                 // Icons are rewritten before any Conditions is built, so every Conditions sees
                 // mapped codes rather than paths.
-                foreach (object o in nodes) {
-                    XmlNode n = o as XmlNode;
+                foreach (XmlNode n in nodes) {
                     XmlElement xe = n as XmlElement;
                     if (xe != null)
                         xe.SetAttribute("data", mapCondition(xe.GetAttribute("data")));
@@ -115,9 +114,7 @@ namespace TLWeather.sources {
                     ret.Add(new Conditions(n, Forecast));
                 }
 
-                Location location_;
-                location_ = new Location(ret, location);
-                return location_;
+                return new Location(ret, location);
             } catch (WebException) {
                 conection = false;
                 Debug.WriteLine("Network not available");
