@@ -235,7 +235,7 @@ namespace ThrottleCalPlugin
                 drag = true;
             }
 
-            int rows = -Math.Sign(e.X - mousedown.X);
+            int direction = -Math.Sign(e.X - mousedown.X);
             // A horizontal swipe longer than 60% of the width moves one month, and it takes
             // priority over a vertical swipe. Swiping left goes forward.
             if (Math.Abs(e.X - mousedown.X) > this.Width * 0.6)
@@ -243,15 +243,15 @@ namespace ThrottleCalPlugin
                 dragged = true;
                 // The press point is reset so that the tap test on release fails.
                 mousedown = Point.Empty;
-                currentDate = currentDate.AddMonths(rows);
+                currentDate = currentDate.AddMonths(direction);
                 this.Refresh();
             }
             else if (Math.Abs(e.Y - mousedown.Y) > this.Height * 0.6)
             {
-                rows = -Math.Sign(e.Y - mousedown.Y);
+                direction = -Math.Sign(e.Y - mousedown.Y);
                 dragged = true;
                 mousedown = Point.Empty;
-                currentDate = currentDate.AddYears(rows);
+                currentDate = currentDate.AddYears(direction);
                 this.Refresh();
             }
         }
@@ -371,14 +371,14 @@ namespace ThrottleCalPlugin
             // names. An empty month name would throw here.
             title = title[0].ToString().ToUpper()[0] + title.Substring(1);
 
-            FontFamily s = FontFamily.GenericSansSerif;
+            FontFamily family = FontFamily.GenericSansSerif;
             // Only the family name is kept so that new Fonts can be built by name after the family
             // is disposed.
-            String p = s.Name;
-            s.Dispose();
+            String fontName = family.Name;
+            family.Dispose();
 
             // Fonts, brushes and pens are released after each use.
-            using (Font f = new Font(p, 13, FontStyle.Bold)) using (SolidBrush b = new SolidBrush(titleColor))
+            using (Font f = new Font(fontName, 13, FontStyle.Bold)) using (SolidBrush b = new SolidBrush(titleColor))
                 g.DrawString(title + " - " + currentDate.Year, f, b, new RectangleF(0, 0, Screen.PrimaryScreen.WorkingArea.Width, extratop), sf);
 
             sf.LineAlignment = StringAlignment.Center;
@@ -395,7 +395,7 @@ namespace ThrottleCalPlugin
                     day++;
                     if (day > 6) day = 0;
                 }
-                using (Font f = new Font(p, 12, FontStyle.Bold)) using (SolidBrush b = new SolidBrush(daysColor))
+                using (Font f = new Font(fontName, 12, FontStyle.Bold)) using (SolidBrush b = new SolidBrush(daysColor))
                     g.DrawString("" + daysNames[day].ToUpper()[0], f, b, new RectangleF(marginx + eachw * i, marginy + extratop, eachw, eachh), sf);
             }
 
@@ -427,7 +427,7 @@ namespace ThrottleCalPlugin
             for (int j = 0; j < rows - 1; j++)
                 for (int i = 0; i < 7; i++)
                 {
-                    using (Font f = new Font(p, now.Month == currentDate.Month ? 10 : 9, now.Month == currentDate.Month ? FontStyle.Bold : FontStyle.Regular))
+                    using (Font f = new Font(fontName, now.Month == currentDate.Month ? 10 : 9, now.Month == currentDate.Month ? FontStyle.Bold : FontStyle.Regular))
                     using (SolidBrush b = new SolidBrush(Appointments.ContainsKey(now.ToFileTimeUtc()) ? appointmentColor : daysColor))
                         g.DrawString("" + now.Day,
                             f,
