@@ -197,8 +197,7 @@ namespace TLPlugins
                         {
                             // The restriction string is handed to the Outlook collection
                             // unchanged. A null value means the full list is used.
-                            AppointmentCollection apprestricted = apps.Restrict(restrict);
-                            apps = apprestricted;
+                            apps = apps.Restrict(restrict);
                         }
 
                         // loop through N appointments
@@ -255,8 +254,7 @@ namespace TLPlugins
                         // if restriction is set, perform a restriction
                         if (restrict != null)
                         {
-                            TaskCollection taskrestricted = tasks.Restrict(restrict);
-                            tasks = taskrestricted;
+                            tasks = tasks.Restrict(restrict);
                         }
 
                         // loop through N tasks
