@@ -27,14 +27,14 @@ namespace ThrottleControls.Controls
         /// Compact changes child widths and this Height, which raise Resized and re-enter Compact.
         /// This flag turns those nested calls into no-ops.
         /// </summary>
-        bool flagCompat = false;
+        bool compacting = false;
         /// <summary>
         /// Stacks every child, hidden ones included, at full inner width. For example Width 200 and
         /// PaddingX 5 give children 190 wide at X 5.
         /// </summary>
         public override void Compact() {
-            if (flagCompat) return;
-            flagCompat = true;
+            if (compacting) return;
+            compacting = true;
             int Y = PaddingY;
             foreach (TLControl tlc in Controls)
             {
@@ -44,7 +44,7 @@ namespace ThrottleControls.Controls
                 Y = tlc.Bottom;
             }
             Height = Y + PaddingY;
-            flagCompat = false;
+            compacting = false;
         }
     }
 }

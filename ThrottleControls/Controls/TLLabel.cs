@@ -44,14 +44,14 @@ namespace ThrottleControls.Controls
                 if (Width > 0) //Evitemos crash
                 {
                     System.Drawing.Size sd = Tools.MeasureString(text, Font, new System.Drawing.Size(Width, 0));
-                    // Setting Height raises Resized, which calls this again; the flag in the
+                    // Setting Height raises Resized, which calls this again; the resizing flag in the
                     // handler stops that loop.
                     Height = sd.Height + 2 * PaddingY;
                 }
             }
         }
 
-        bool flag = false;
+        bool resizing = false;
         public TLLabel()
         {
             Resized += new System.EventHandler(TLLabel_Resized);
@@ -59,9 +59,9 @@ namespace ThrottleControls.Controls
 
         void TLLabel_Resized(object sender, System.EventArgs e)
         {
-            if (flag) return; flag = true;
+            if (resizing) return; resizing = true;
             NeedsResize();
-            flag = false;
+            resizing = false;
         }
 
         public override void Paint(System.Drawing.Graphics g, System.Drawing.Point offset)

@@ -11,18 +11,18 @@ namespace ThrottleControls.Dialog {
         /// </summary>
         public string Value {
             get {
-                string value2 = "";
+                string ticked = "";
                 foreach (var ctrl in this.MainPanel.Controls) {
                     if (ctrl is Controls.TLHorizontalPanel) {
                         try {
                             if (bool.Parse((ctrl as Controls.TLHorizontalPanel).Controls[0].Value)) {
-                                value2 += "," + ((ctrl as Controls.TLHorizontalPanel).Controls[0] as Controls.TLCheckBox).Text;
+                                ticked += "," + ((ctrl as Controls.TLHorizontalPanel).Controls[0] as Controls.TLCheckBox).Text;
                             }
                         } catch (Exception) { }
                     }
                 }
                 // Every item was prefixed with a comma, so the first one is dropped.
-                return value2.Length > 0 ? value2.Substring(1) : "";
+                return ticked.Length > 0 ? ticked.Substring(1) : "";
             }
         }
 
@@ -37,17 +37,17 @@ namespace ThrottleControls.Dialog {
             tlcb.Value = Selected.ToString();
             tlcb.Text = option;
             tlcb.Tag = tlhp;
-            Controls.TLButton tlb = new Controls.TLButton();
-            tlb.Picture = RS.DropUp;
-            tlb.Tag = tlhp;
-            tlb.Clicked += new System.Windows.Forms.MouseEventHandler(tlb1_Clicked);
-            Controls.TLButton tlb2 = new Controls.TLButton();
-            tlb2.Picture = RS.DropDown;
-            tlb2.Tag = tlhp;
-            tlb2.Clicked += new System.Windows.Forms.MouseEventHandler(tlb2_Clicked);
+            Controls.TLButton up = new Controls.TLButton();
+            up.Picture = RS.DropUp;
+            up.Tag = tlhp;
+            up.Clicked += new System.Windows.Forms.MouseEventHandler(up_Clicked);
+            Controls.TLButton down = new Controls.TLButton();
+            down.Picture = RS.DropDown;
+            down.Tag = tlhp;
+            down.Clicked += new System.Windows.Forms.MouseEventHandler(down_Clicked);
             tlhp.Add(tlcb);
-            tlhp.Add(tlb);
-            tlhp.Add(tlb2);
+            tlhp.Add(up);
+            tlhp.Add(down);
             this.MainPanel.Add(tlhp);
             tlhp.Width = this.MainPanel.Width;
         }
@@ -55,9 +55,9 @@ namespace ThrottleControls.Dialog {
         /// <summary>
         /// Moves the row one place down; the last row stays put.
         /// </summary>
-        private void tlb2_Clicked(object sender, System.Windows.Forms.MouseEventArgs e) {
-            var tlb=sender as Controls.TLButton;
-            var tlhp = tlb.Tag as Controls.TLHorizontalPanel;
+        private void down_Clicked(object sender, System.Windows.Forms.MouseEventArgs e) {
+            var down=sender as Controls.TLButton;
+            var tlhp = down.Tag as Controls.TLHorizontalPanel;
             int pos = this.MainPanel.Controls.IndexOf(tlhp);
             if (pos < this.MainPanel.Controls.Count - 1) {
                 pos += 1;
@@ -73,9 +73,9 @@ namespace ThrottleControls.Dialog {
         /// <summary>
         /// Moves the row one place up; the first row stays put.
         /// </summary>
-        private void tlb1_Clicked(object sender, System.Windows.Forms.MouseEventArgs e) {
-            var tlb = sender as Controls.TLButton;
-            var tlhp = tlb.Tag as Controls.TLHorizontalPanel;
+        private void up_Clicked(object sender, System.Windows.Forms.MouseEventArgs e) {
+            var up = sender as Controls.TLButton;
+            var tlhp = up.Tag as Controls.TLHorizontalPanel;
             int pos = this.MainPanel.Controls.IndexOf(tlhp);
             if (pos > 0) {
                 pos -= 1;

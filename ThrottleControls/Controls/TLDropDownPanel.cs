@@ -28,7 +28,7 @@ namespace ThrottleControls.Controls {
             // here.
             button.Visible = true;
             label.Visible = true;
-            this.Resized += new EventHandler(TLPanel_Resized);
+            this.Resized += new EventHandler(TLDropDownPanel_Resized);
             button.Clicked += new System.Windows.Forms.MouseEventHandler(button_Clicked);
             this.Clicked += new System.Windows.Forms.MouseEventHandler(TLDropDownPanel_Clicked);
         }
@@ -64,7 +64,7 @@ namespace ThrottleControls.Controls {
             Invalidate();
         }
 
-        private void TLPanel_Resized(object sender, EventArgs e) {
+        private void TLDropDownPanel_Resized(object sender, EventArgs e) {
             this.Compact();
         }
 
@@ -83,14 +83,14 @@ namespace ThrottleControls.Controls {
         /// Compact changes sizes that raise Resized and call back into Compact. This flag stops the
         /// recursion.
         /// </summary>
-        bool flagCompat = false;
+        bool compacting = false;
         /// <summary>
         /// Collapsed, the height ends at the lower of the label and button bottoms. Expanded, the
         /// other children stack below with MarginY between them.
         /// </summary>
         public override void Compact() {
-            if (flagCompat) return;
-            this.flagCompat = true;
+            if (compacting) return;
+            this.compacting = true;
             button.X = Width - button.Width - PaddingX;
             if (ShowChild == false) {
                 this.Height = Math.Max(label.Bottom, button.Bottom);
@@ -109,7 +109,7 @@ namespace ThrottleControls.Controls {
                 }
                 this.Height = y + PaddingY;
             }
-            flagCompat = false;
+            compacting = false;
         }
         protected override void NeedsResize() {
             base.NeedsResize();

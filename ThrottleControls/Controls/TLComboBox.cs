@@ -66,7 +66,7 @@ namespace ThrottleControls.Controls
         /// Re-entry guard: Compact sets Height and child sizes, which fire Resized, which calls
         /// Compact again.
         /// </summary>
-        bool flagCompat = false;
+        bool compacting = false;
         public override void Paint(System.Drawing.Graphics g, System.Drawing.Point offset)
         {
             // Background box (first position, always visible)
@@ -87,16 +87,16 @@ namespace ThrottleControls.Controls
                 System.Drawing.GraphicsUnit.Pixel);
 
             // Text
-            System.Drawing.StringFormat alignleft = new System.Drawing.StringFormat();
-            alignleft.Alignment = System.Drawing.StringAlignment.Center;
-            alignleft.LineAlignment = System.Drawing.StringAlignment.Center;
+            System.Drawing.StringFormat centered = new System.Drawing.StringFormat();
+            centered.Alignment = System.Drawing.StringAlignment.Center;
+            centered.LineAlignment = System.Drawing.StringAlignment.Center;
             System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(ForeColor);
             g.DrawString(getTextForValue(Value), Font,
                 brush,
                 new System.Drawing.RectangleF(X + offset.X, Y + offset.Y, Width, RS.EmptyButton.Height),
-                alignleft);
+                centered);
             brush.Dispose();
-            alignleft.Dispose();
+            centered.Dispose();
             
             // Children are painted only while open, so closed lists cost no child drawing.
             if (ShowChild)
@@ -153,7 +153,7 @@ namespace ThrottleControls.Controls
 
         public override void Compact()
         {
-            if (flagCompat) return; flagCompat = true;
+            if (compacting) return; compacting = true;
             if (!ShowChild)
             {
                 Height = RS.EmptyButton.Height;
@@ -173,7 +173,7 @@ namespace ThrottleControls.Controls
                 }
                 Height = Y + PaddingY;
             }
-            flagCompat = false;
+            compacting = false;
         }
     }
 }

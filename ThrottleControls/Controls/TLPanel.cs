@@ -14,7 +14,7 @@ namespace ThrottleControls.Controls {
         /// Compact sets child sizes and its own Height, which raise Resized and call Compact again.
         /// This flag stops that recursion.
         /// </summary>
-        bool flagCompat = false;
+        bool compacting = false;
         void TLPanel_Resized(object sender, EventArgs e) {
             this.Compact();
         }
@@ -73,8 +73,8 @@ namespace ThrottleControls.Controls {
         }
 
         public override void Compact() {
-            if (flagCompat) return;
-            this.flagCompat = true;
+            if (compacting) return;
+            this.compacting = true;
             int y = this.PaddingY;
             foreach (TLControl tlc in this.Controls) {
                 // Each child gets half a separator height above and below. With PaddingY 4,
@@ -86,7 +86,7 @@ namespace ThrottleControls.Controls {
                 tlc.Width = this.Width - this.PaddingX * 2;
             }
             this.Height = y + this.PaddingY;
-            flagCompat = false;
+            compacting = false;
         }
     }
 }

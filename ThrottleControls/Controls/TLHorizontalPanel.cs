@@ -26,15 +26,15 @@ namespace ThrottleControls.Controls
         /// <summary>
         /// Guards against re-entry from the Resized events that Compact itself raises.
         /// </summary>
-        bool flagCompat = false;
+        bool compacting = false;
         /// <summary>
         /// Places children left to right at their own widths and leaves this Width unchanged.
         /// Height becomes the tallest child plus PaddingY on each side: heights 30 and 40 with
         /// PaddingY 4 give 48.
         /// </summary>
         public override void Compact() {
-            if (flagCompat) return;
-            flagCompat = true;
+            if (compacting) return;
+            compacting = true;
             int X = PaddingX;
             int maxHeight = 0;
             foreach (TLControl tlc in Controls)
@@ -45,7 +45,7 @@ namespace ThrottleControls.Controls
                 maxHeight = Math.Max(maxHeight, tlc.Height);
             }
             Height = maxHeight + 2 * PaddingY;
-            flagCompat = false;
+            compacting = false;
         }
     }
 }
