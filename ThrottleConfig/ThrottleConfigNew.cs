@@ -23,7 +23,7 @@ namespace ThrottleConfig {
 		private const String author = "by Jordan Vale";
 		private const String donate = "Please, consider placing a DONATION.";
 
-		private bool cfginifBottom = false;
+		private bool bottomBarInHeight = false;
 
 		private TLAdvancedInput TodayTheme;
         private TLAdvancedInput StandaloneTheme;
@@ -145,16 +145,16 @@ namespace ThrottleConfig {
 
 		void HideBottom_Changed(object sender, EventArgs e) {
             bool value = Boolean.Parse(HideBottom.Value);
-            // cfginifBottom records whether TodayHeight already includes the menu bar height. The
+            // bottomBarInHeight records whether TodayHeight already includes the menu bar height. The
             // guard keeps repeated events from adding or removing MenuHeight twice.
-            if (value && !cfginifBottom) {
+            if (value && !bottomBarInHeight) {
                 //is not configured to be hidden, set it
                 TodayHeight.Value = (Int32.Parse(TodayHeight.Value) + SystemInformation.MenuHeight).ToString();
-                cfginifBottom = true;
-            } else if (!value && cfginifBottom) {
+                bottomBarInHeight = true;
+            } else if (!value && bottomBarInHeight) {
                 //it's configured to be hidden, unset it
                 TodayHeight.Value = (Int32.Parse(TodayHeight.Value) - SystemInformation.MenuHeight).ToString();
-                cfginifBottom = false;
+                bottomBarInHeight = false;
             }
 		}
 
@@ -180,10 +180,10 @@ namespace ThrottleConfig {
 				// Only a theme that declares a positive height overrides the height and bottom-bar
 				// fields; otherwise the current values stay.
 				if (config.Height > 0) {
-					// cfginifBottom is set before HideBottom.Value so that HideBottom_Changed,
+					// bottomBarInHeight is set before HideBottom.Value so that HideBottom_Changed,
 					// should it run, finds the state already matching and leaves the height alone.
 					// TodayHeight is then taken from the theme as is.
-					cfginifBottom = config.HideBottomBar;
+					bottomBarInHeight = config.HideBottomBar;
 					HideBottom.Value = config.HideBottomBar.ToString();
 					TodayHeight.Value = config.Height.ToString();
 				}
@@ -281,7 +281,7 @@ namespace ThrottleConfig {
                     // Changed only when the registry value parses, so it stays in step with the
                     // HideBottom state shown below and the height adjustment in HideBottom_Changed
                     // starts from the stored state.
-                    cfginifBottom = hide_bottom;
+                    bottomBarInHeight = hide_bottom;
                 } catch (Exception e) {
         			Debug.WriteLine(e, "Exception");
     			}
@@ -289,10 +289,10 @@ namespace ThrottleConfig {
 			HideBottom.Value = hide_bottom.ToString ();
 			
 			//load today plugin height
-			string oxpt_w = RegHelper.readKey ("HKEY_LOCAL_MACHINE\\Software\\ThrottleLauncher\\TodayHeight").ToString();
+			string storedHeight = RegHelper.readKey ("HKEY_LOCAL_MACHINE\\Software\\ThrottleLauncher\\TodayHeight").ToString();
             // An empty stored height falls back to the working area minus one menu bar.
-            if (oxpt_w != "") {
-                TodayHeight.Value = oxpt_w;
+            if (storedHeight != "") {
+                TodayHeight.Value = storedHeight;
             } else {
                 TodayHeight.Value = (Screen.PrimaryScreen.WorkingArea.Height - SystemInformation.MenuHeight).ToString();
             }
