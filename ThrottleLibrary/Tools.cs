@@ -10,7 +10,6 @@ using ThrottleLibrary.model.macros;
 using ThrottleLibrary.model.macros.groups;
 using ThrottleLibrary.model.macros.plugins;
 using ThrottleLibrary.Util;
-using ThrottleLibrary.util;
 
 namespace ThrottleLibrary
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using ThrottleLibrary.model;
 using ThrottleLibrary.model.macros;
 using ThrottleLibrary.Util;
-using ThrottleLibrary.util;
 using Xunit;
 
 namespace Tests.Launcher

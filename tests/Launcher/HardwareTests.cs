@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using ThrottleLibrary.model;
 using ThrottleLibrary.Util;
 using ThrottleLibrary.Util.Images;
-using ThrottleLibrary.util;
 using Xunit;
 
 namespace Tests.Launcher

@@ -8,7 +8,6 @@ using Microsoft.Win32;
 using ThrottleLibrary.model;
 using ThrottleLibrary.model.macros.plugins;
 using ThrottleLibrary.Util;
-using ThrottleLibrary.util;
 using Xunit;
 
 namespace Tests.Launcher
