@@ -1,11 +1,10 @@
-using DirectDrawWrapper;
 using System.Drawing;
 
 namespace DirectDrawWrapper
 {
 	internal static class ColorUtil
 	{
-		public static uint GetColor(ref Color color, ref DDPIXELFORMAT dDPIXELFORMAT)
+		public static uint GetColor(ref Color color, ref DDPIXELFORMAT pixelFormat)
 		{
 			// Scales 8-bit channels to 5-6-5 bits; e.g. R=255 gives 31, G=128 gives 32. The pixel
 			// format argument is not consulted.

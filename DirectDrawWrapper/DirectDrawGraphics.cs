@@ -66,10 +66,8 @@ namespace DirectDrawWrapper {
 
             System.Diagnostics.Debug.WriteLine("2");
             //get us a ddraw object
-            IDirectDraw ddra;
             // If creation fails, this throws before any cooperative level or surface is set up.
-            UInt32 result = NativeMethods.DirectDrawCreate(IntPtr.Zero, out ddra, IntPtr.Zero);
-            this._ddraw = ddra;
+            UInt32 result = NativeMethods.DirectDrawCreate(IntPtr.Zero, out _ddraw, IntPtr.Zero);
             if (result != 0) {
                 throw ExceptionUtil.Create(result);
             }
@@ -173,7 +171,7 @@ namespace DirectDrawWrapper {
             System.Diagnostics.Debug.WriteLine("11");
             // This covers the whole primary surface. The non-flip path of Flip copies exactly this
             // rectangle from the back buffer.
-            _screenArea = (tagRECT)new Rectangle(0, 0, _primarySurface.Width, _primarySurface.Height);
+            _screenArea = new Rectangle(0, 0, _primarySurface.Width, _primarySurface.Height);
         }
         #endregion Constructors
 

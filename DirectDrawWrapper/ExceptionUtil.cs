@@ -7,7 +7,6 @@ namespace DirectDrawWrapper
 	{
 		public static Exception Create(uint errorCode)
 		{
-			ErrorCodes errorCodes = (ErrorCodes)errorCode;
 			// The returned exception carries the raw code both in its message and as its HResult.
 			return new COMException("COM Exception : " + errorCode.ToString(), (int)errorCode);
 		}
