@@ -394,12 +394,12 @@ namespace ThrottleConfig {
                 // Runs on a separate thread so the sleeps do not block the dialog.
                 Thread t = new Thread(delegate() {
                     //Disable the today plugin
-                    RegHelper.setKey("HKEY_LOCAL_MACHINE\\Software\\Microsoft\\Today\\Items\\ThrottleToday\\enabled", (Int32) 0);
+                    RegHelper.setKey("HKEY_LOCAL_MACHINE\\Software\\Microsoft\\Today\\Items\\ThrottleToday\\enabled", 0);
                     PlatformAPIs.SendMessage(PlatformAPIs.HWND_BROADCAST, 26u, 242L, 0L);
                     Thread.Sleep(2000);
 
                     //Enable it again
-                    RegHelper.setKey("HKEY_LOCAL_MACHINE\\Software\\Microsoft\\Today\\Items\\ThrottleToday\\enabled", (Int32) 1);
+                    RegHelper.setKey("HKEY_LOCAL_MACHINE\\Software\\Microsoft\\Today\\Items\\ThrottleToday\\enabled", 1);
                     PlatformAPIs.SendMessage(PlatformAPIs.HWND_BROADCAST, 26u, 242L, 0L);
 
                     // Waits for the reload before bringing the desktop window to the front.
