@@ -147,7 +147,7 @@ namespace ThrottleLibrary
 
                 AppDB.GetInstance().addApp(_app);
 
-            (((Editar_Nueva_Listener)this.Owner)).LoadCategories();
+            ((Editar_Nueva_Listener)this.Owner).LoadCategories();
             this.Close();
         }
 

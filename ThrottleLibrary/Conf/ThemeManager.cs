@@ -353,7 +353,7 @@ namespace ThrottleLibrary.Conf
                     ci.checkbox.Changed -= new EventHandler(th_Changed);
                     ci.checkbox.Value="false";
                     if (selected == ci.checkbox) selected = null;
-                    DirectoryInfo di = new DirectoryInfo((ci as TLControl).Name);
+                    DirectoryInfo di = new DirectoryInfo(ci.Name);
                     di.Delete(true);
                     TLContainer folder = ci.Tag as TLControl as TLContainer;
                     int index = folder.Controls.IndexOf(ci);

@@ -118,8 +118,7 @@ namespace ThrottleLibrary.Componentes.AppDB {
             return name;
         }
         public	string	GetPartialName() {
-            string[] strs;
-            strs = GetName().Split('/');
+            string[] strs = GetName().Split('/');
             // Example: "Tools/Games" gives "Games".
             return strs[strs.Length - 1];
         }
