@@ -508,8 +508,7 @@ namespace ThrottleLibrary.model
             bounds.Offset(-X, -Y);
             Point o = new Point(0, 0);
             foreach (RootObject obj in items) {
-                bool changed2 = obj.AppendDirtyAreas(force, o, o, ref DirtyRegion, bounds, bounds);
-                changed |= changed2;
+                changed |= obj.AppendDirtyAreas(force, o, o, ref DirtyRegion, bounds, bounds);
             }
 
             return changed;

@@ -607,7 +607,6 @@ namespace ThrottleLibrary.model
 				Movement mov;
 				int x, y;
 				FadeMovement fm;
-				IMacro obj2,dobj;
 				
 
 				switch (action)
@@ -704,30 +703,30 @@ namespace ThrottleLibrary.model
 						break;
 
 					case ACTIONS.FadeIn:
-						obj2 = FindObject(objName);
-						if (obj2 == null)
+						obj = FindObject(objName);
+						if (obj == null)
 						{
 							Debug.WriteLine("Object " + objName + " not found!");
 							return;
 						}
-						fm = new FadeMovement(obj2);
+						fm = new FadeMovement(obj);
 						fm.Time = 500;
 						fm.TargetTransparency = 255;
 						// Starts fully transparent and visible so the fade to 255 is seen from the
 						// first frame.
-						obj2.Transparency = 0;
-						obj2.Visible = true;
+						obj.Transparency = 0;
+						obj.Visible = true;
 						fm.Start();
 						break;
 
 					case ACTIONS.FadeOut:
-						obj2 = FindObject(objName);
-						if (obj2 == null)
+						obj = FindObject(objName);
+						if (obj == null)
 						{
 							Debug.WriteLine("Object " + objName + " not found!");
 							return;
 						}
-						fm = new FadeMovement(obj2);
+						fm = new FadeMovement(obj);
 						fm.Time = 500;
 						// FadeOut only animates transparency; Visible is left as it is.
 						fm.TargetTransparency = 0;
@@ -735,13 +734,13 @@ namespace ThrottleLibrary.model
 						break;
 
 					case ACTIONS.Reload:
-						dobj = FindObject(objName);
+						obj = FindObject(objName);
 						// A missing object gives null, which fails the type test, so Reload
 						// silently does nothing.
-						if (dobj is Reloadable)
+						if (obj is Reloadable)
 						{
-							((Reloadable)dobj).Reload();
-							dobj.Invalidate();
+							((Reloadable)obj).Reload();
+							obj.Invalidate();
 						}
 						break;
 					case ACTIONS.Set:
@@ -758,18 +757,18 @@ namespace ThrottleLibrary.model
 							Command[1] = Command[1].Substring(0, Command[1].Length - 1);
 						}
 
-						dobj = FindObject(objName);
-						if (dobj == null)
+						obj = FindObject(objName);
+						if (obj == null)
 						{
 							Debug.WriteLine("Object " + objName + " not found!");
 							return;
 						}
-						dobj.SetProperty(Command[0], Command[1]);
+						obj.SetProperty(Command[0], Command[1]);
 						break;
 					case ACTIONS.Add:
 						Command = Command[1].Split(',');
-						dobj = FindObject(objName);
-						if (dobj == null)
+						obj = FindObject(objName);
+						if (obj == null)
 						{
 							Debug.WriteLine("Object " + objName + " not found!");
 							return;
@@ -777,13 +776,13 @@ namespace ThrottleLibrary.model
 						// Reads the current value, adds the scaled amount and writes it back, e.g.
 						// X 50 plus "Add(X,5)" at VGACompat 2 gives 60. Only works for properties
 						// whose value parses as an integer.
-						dobj.SetProperty(Command[0], ((Int32.Parse((dobj.GetProperty(Command[0]).ToString()))) + Config.Current.VGACompat * Int32.Parse(Command[1].Substring(0, Command[1].Length - 1))).ToString());
+						obj.SetProperty(Command[0], (Int32.Parse(obj.GetProperty(Command[0]).ToString()) + Config.Current.VGACompat * Int32.Parse(Command[1].Substring(0, Command[1].Length - 1))).ToString());
 						break;
 
 					case ACTIONS.Complement:
 						Command[1] = Command[1].Substring(0, Command[1].Length - 1);
-						dobj = FindObject(objName);
-						if (dobj == null)
+						obj = FindObject(objName);
+						if (obj == null)
 						{
 							Debug.WriteLine("Object " + objName + " not found!");
 							return;
@@ -791,38 +790,38 @@ namespace ThrottleLibrary.model
 
 						// Toggles a boolean property; GetProperty returns "" for properties it
 						// does not handle, so Boolean.Parse throws and the error is only logged.
-						dobj.SetProperty(Command[1], (!Boolean.Parse(dobj.GetProperty(Command[1]).ToString())).ToString());
+						obj.SetProperty(Command[1], (!Boolean.Parse(obj.GetProperty(Command[1]).ToString())).ToString());
 						break;
 					case ACTIONS.BringToFront:
-						dobj = FindObject(objName);
-						if (dobj == null)
+						obj = FindObject(objName);
+						if (obj == null)
 						{
 							Debug.WriteLine("Object " + objName + " not found!");
 							return;
 						}
 						// Removing and re-adding moves the object to the end of its parent's item
 						// list.
-						dobj.Parent.Items.Remove(dobj);
-						dobj.Parent.Items.Add(dobj);
+						obj.Parent.Items.Remove(obj);
+						obj.Parent.Items.Add(obj);
 						break;
 					case ACTIONS.Run:
-						dobj = FindObject(objName);
-						if (dobj is Animation)
+						obj = FindObject(objName);
+						if (obj is Animation)
 						{
-							((Animation)dobj).Run();
+							((Animation)obj).Run();
 						}
-						else if (dobj != null)
+						else if (obj != null)
 						{
 							// All child animations are loaded before any is run, so the runs start
 							// together.
-							foreach (RootObject r in dobj.Items)
+							foreach (RootObject r in obj.Items)
 							{
 								if (r is Animation)
 								{
 									((Animation)r).LoadAnimation();
 								}
 							}
-							foreach (RootObject r in dobj.Items)
+							foreach (RootObject r in obj.Items)
 							{
 								if (r is Animation)
 								{

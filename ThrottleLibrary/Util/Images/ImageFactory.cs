@@ -16,8 +16,7 @@ namespace ThrottleLibrary.Util.Images {
 		}
 
 		public static ThrottleImage GetInstance(string Path) {
-			ThrottleImage ret=ThrottleImageCache.Retrieve(Path);
-			return ret;
+			return ThrottleImageCache.Retrieve(Path);
 		}
 
 		/// <summary>
@@ -39,7 +38,7 @@ namespace ThrottleLibrary.Util.Images {
 		public static ThrottleImage GetCroppedInstanceFrom(ThrottleImage img, int extra) {
 			// Trims extra pixels from every side, so a 64x64 image with extra 4 gives a 56x56
 			// rectangle at (4,4); extra above half the size gives a negative extent.
-			Rectangle rect = new Rectangle(extra, extra, (int)img.Width - 2*extra, (int)img.Height - 2*extra);
+			Rectangle rect = new Rectangle(extra, extra, img.Width - 2*extra, img.Height - 2*extra);
 			// The key joins the source path and the crop rectangle, so each crop of the same image
 			// is stored once and shared.
 			return ThrottleImageCache.FromStore("cache://cropped" + img.path+rect.ToString(), new StoreData(rect, img.path, "CROP"));

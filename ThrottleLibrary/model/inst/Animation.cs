@@ -25,14 +25,14 @@ namespace ThrottleLibrary.model.inst
                 {                   
                     // Changing the picture restarts timing from frame 0. TimePerFrame takes the
                     // picture's fps value as milliseconds per frame.
-                    TickBase = (int)Environment.TickCount;
+                    TickBase = Environment.TickCount;
                     CurrentFrame = 0;
 
                     animation = value;
                 
                     if(animation != null)
                     {
-                        TimePerFrame = (int)animation.fps;
+                        TimePerFrame = animation.fps;
                     }
                 }
             }
@@ -200,7 +200,7 @@ namespace ThrottleLibrary.model.inst
                 // TickBase 0 means timing has not started, so the first tick starts the clock.
                 if (TickBase == 0)
                 {
-                    TickBase = (int)Environment.TickCount;
+                    TickBase = Environment.TickCount;
                 }
                 long delta = (Environment.TickCount - TickBase);
                 long frame = delta / TimePerFrame;

@@ -277,7 +277,7 @@ namespace ThrottleLibrary.model.macros {
 			}
 			if (dot!=null) {
 				// The dot is centered on the whole control, not on the dial image.
-				iDot.Move((int)((Width-(int)dot.Width*compat)/2) ,(int)((Height-(int)dot.Height*compat)/2) );
+				iDot.Move((int)((Width-dot.Width*compat)/2) ,(int)((Height-dot.Height*compat)/2) );
 				iDot.Resize( (int)(dot.Width*compat), (int)(dot.Height*compat));
 			}
 		}

@@ -126,14 +126,14 @@ namespace ThrottleLibrary.model.macros {
 					if (scaleHeight) {
 						// Example: a 100x50 image in a box 80 wide gives ratio 2, so the height
 						// becomes 40.
-						float ratio=(float)imagen.Width/(float)imagen.Height;
+						float ratio=(float)imagen.Width/imagen.Height;
 						Resize(Width,(int)(Width/ratio));
 	                	iconwidth=Width-2*Skin.ButtonBackMargin;
 	                	iconheight = Height-2*Skin.ButtonBackMargin;
 						MyImage.Resize(iconwidth,iconheight);
 					}
 					if (scaleWidth) {
-						float ratio=(float)imagen.Width/(float)imagen.Height;
+						float ratio=(float)imagen.Width/imagen.Height;
 						Resize((int)(Height*ratio),Height);
 	                	iconwidth=Width-2*Skin.ButtonBackMargin;
 	                	iconheight = Height-2*Skin.ButtonBackMargin;
@@ -237,8 +237,8 @@ namespace ThrottleLibrary.model.macros {
                 // we get the size from the image we are displaying
                 // to resize the panels if auto adjust is in effect
                 if (imagen != null) {
-                 	bitmapSize.Height = (int) imagen.Height;
-                 	bitmapSize.Width = (int) imagen.Width;                 	
+                 	bitmapSize.Height = imagen.Height;
+                 	bitmapSize.Width = imagen.Width;                 	
                 }
 				if (changeable!=null) {
 					foreach (Changeable c in changeable) {
@@ -266,7 +266,7 @@ namespace ThrottleLibrary.model.macros {
                         // let's search for auto adjust size
                         if (height == 0) height = Math.Max(height, imagen != null ? Config.Current.VGACompat * bitmapSize.Height + Skin.ButtonBackMargin : 0);
                         if (height != 0) {
-                            ratio = (float)bitmapSize.Width / (float)bitmapSize.Height;
+                            ratio = (float)bitmapSize.Width / bitmapSize.Height;
                             width = (int)(height * ratio);
                         } else {
                             width = Math.Max(width, imagen != null ? Config.Current.VGACompat * bitmapSize.Width + Skin.ButtonBackMargin : 0);
@@ -277,7 +277,7 @@ namespace ThrottleLibrary.model.macros {
                     if (height == 0) {
                         // Uses the Width property, not the local width, so with both sizes zero it
                         // still reads the old width.
-                        ratio = (float)bitmapSize.Height / (float)bitmapSize.Width;
+                        ratio = (float)bitmapSize.Height / bitmapSize.Width;
                         height = (int)(Width * ratio);
                     }
                     Resize(width, height);

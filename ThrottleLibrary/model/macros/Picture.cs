@@ -86,8 +86,8 @@ namespace ThrottleLibrary.model.macros
                 // is requested at a non-positive height.
                 if (newHeight > 0)
                 {
-                    float aspectRatio = (float)size.Width / (float)size.Height;
-                    newWidth = (int)(((float)(newHeight))*aspectRatio);
+                    float aspectRatio = (float)size.Width / size.Height;
+                    newWidth = (int)(newHeight*aspectRatio);
                     this.Width = (newWidth + (2 * Skin.ButtonBackMargin));
                 }
 

@@ -125,7 +125,7 @@ namespace ThrottleLibrary.model.macros
 
             if ((this.options & RenderOptions.Clip) != RenderOptions.Clip)
             {
-                ((ThrottleLibrary.model.inst.Text)Text).Format |= StringFormatFlags.NoClip;
+                Text.Format |= StringFormatFlags.NoClip;
             }
 
             if (Node.Attributes["alignment"] != null)

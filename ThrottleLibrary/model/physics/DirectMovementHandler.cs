@@ -70,8 +70,8 @@ namespace ThrottleLibrary.model.physics {
                     inst.Image selImage=new inst.Image();
                     selImage.AutoSize=false;
                     selImage.Picture=macro.Skin.SelImage;
-                    selImage.Width=(int)(selImage.Picture.Width*Config.Current.VGACompat);
-                    selImage.Height=(int)(selImage.Picture.Height*Config.Current.VGACompat);
+                    selImage.Width=selImage.Picture.Width*Config.Current.VGACompat;
+                    selImage.Height=selImage.Picture.Height*Config.Current.VGACompat;
                     selection.Add(selImage);
                 }
                 currentSelImage.AutoSize=false;
@@ -319,8 +319,8 @@ namespace ThrottleLibrary.model.physics {
                     avatar.Picture=icono.GetBigIcon();
                     if (avatar.Picture!=null) {
                         avatar.AutoSize = false;
-                        avatar.Width = (int)(avatar.Picture.Width * Config.Current.VGACompat);
-                        avatar.Height = (int)(avatar.Picture.Height * Config.Current.VGACompat);
+                        avatar.Width = avatar.Picture.Width * Config.Current.VGACompat;
+                        avatar.Height = avatar.Picture.Height * Config.Current.VGACompat;
                     }
                 }
                 // A centred highlight takes the icon's size; one placed by the skin's SelPos keeps

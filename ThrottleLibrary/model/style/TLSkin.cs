@@ -102,7 +102,7 @@ namespace ThrottleLibrary.model.style
         /// </summary>
         public static TLSkin GetRoot()
         {
-            return new OldSkinWrapper((Skin)null);
+            return new OldSkinWrapper(null);
         }
 
         public static TLSkin GetSkin(string name)

@@ -186,10 +186,10 @@ namespace ThrottleLibrary.model.macros.plugins
                     // snapshots. It is then hidden again until Show is called, and Init runs last,
                     // on a fully built control.
                     SetParent(tp.Handle, parent);
-                    ((Control)tp).Show();
+                    tp.Show();
 
                     handle = tp.Handle;
-                    ((Control)tp).Hide();
+                    tp.Hide();
                     
                     tp.Init(arguments);
                    

@@ -173,9 +173,9 @@ namespace ThrottleLibrary.model.macros.plugins
                 // copy's cyp, which is read back and stored in plugin.
                 PlatformAPIs.SendMessage(tdl.hwndCustom, 0x4F3, (uint)(&tdl), 0);
                 // The control's height follows the height the plug-in reports.
-                if ((uint)(tdl.cyp) != Height)
+                if (tdl.cyp != Height)
                 {
-                    this.Height = (int)(uint)tdl.cyp ;
+                    this.Height = (int)tdl.cyp ;
                 }
                 plugin = tdl;
 
