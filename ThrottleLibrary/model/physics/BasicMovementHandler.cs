@@ -1,6 +1,5 @@
 using ThrottleLibrary.model;
 using System.Drawing;
-using ThrottleLibrary.model;
 using ThrottleLibrary.Util;
 
 namespace ThrottleLibrary.model.physics
