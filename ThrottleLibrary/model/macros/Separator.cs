@@ -64,11 +64,7 @@ namespace ThrottleLibrary.model.macros
             set
             {
                 direction = value;
-                if (MySeparator == null)
-                {
-                    direction = value;
-                }
-                else
+                if (MySeparator != null)
                 {
                     MySeparator.Direction = value;
                 }
